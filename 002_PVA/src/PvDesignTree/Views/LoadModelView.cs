@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using PVA.Controls;
+using KivaCore;
+using KivaCore.StressExchange.IO;
+
+namespace PVA.PvDesignTree.Views
+{
+    /// <summary>
+    /// Interaction logic for LoadModelView.xaml
+    /// </summary>
+    public partial class LoadModelView : ToolWindow
+    {
+        public LoadModelView()
+        {
+            // InitializeComponent loads the XAML markup; without it the window shows none of its
+            // declared layout.
+            InitializeComponent();
+        }
+    }
+
+}
