@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Threading;
 using Lanlevio.Equipment;
-using Lanlevio.WpfUtility;
 using KivaCore;
 using KivaCore.Utility;
 using PVA.Utils;

@@ -6,7 +6,6 @@ using KivaCore.Physics.PerformanceModel;
 
 using ManagedLocale;
 
-using PVA.Controller;
 using PVA.Utils;
 
 namespace PVA.Converters

@@ -4,7 +4,6 @@ using System.Windows;
 using PVA.PvDesignTree.ViewModels;
 using KivaCore;
 using Lanlevio.SchemaUtils;
-using PVA.Common;
 using PVA.PvDesignTree;
 
 namespace PVA.PvDesignTree

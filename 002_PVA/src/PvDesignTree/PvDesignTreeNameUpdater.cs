@@ -1,6 +1,5 @@
 using System;
 using KivaCore;
-using KivaCore.Models;
 using PVA.PvDesignTree.ViewModels;
 using PVA.Project.ViewModels;
 

@@ -5,7 +5,6 @@ namespace PVA.Windows
     using Lanlevio.SchemaUtils;
     using Project.ViewModels;
     using Utils;
-    using Controls.Controller;
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;

@@ -3,11 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 
 using PVA.Controls;
-using PVA.Devices;
 using PVA.ViewModels;
 using PVA.Utils;
 using KivaCore;
-using KivaCore.Integration;
 using Syncfusion.Windows.Shared;
 using System.Windows.Markup;
 using System.Xaml;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using KivaCore.ViewModel;
 using System.Windows.Input;
-using KivaCore.Wiring;
 using System.Windows.Controls;
 using KivaCore.Utils;
 using PVA.Utils;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PVA.Controls;
 using KivaCore;
-using KivaCore.StressExchange.IO;
 
 namespace PVA.PvDesignTree.Views
 {

@@ -2,8 +2,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
 using PVA.Project;
-using PVA.Model;
-using KivaCore.Diagram;
 
 namespace PVA.PvDesignTree.Views
 {

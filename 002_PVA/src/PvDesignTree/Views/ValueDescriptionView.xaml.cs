@@ -1,19 +1,10 @@
 using System.Windows;
 using System.Xml.Serialization;
-using KivaCore.Common;
 using ManagedLocale;
-using PVA.Main;
-using PVA.Shared.Models;
-using Lanlevio.DataRecords.MeterGroups;
-using Lanlevio.PersistentStorage;
-using Lanlevio.LanlevioIO;
 using Lanlevio.SchemaUtils;
 using PVA.Controls;
 using PVA.ViewModels.SchemaViewModels;
-using KivaCore.Interfaces;
-using PVA.Utilities;
 using System.Drawing.Printing;
-using PVA.Shared.Models.PrintManagement;
 using System.Windows.Controls;
 
 namespace PVA.PvDesignTree.Views

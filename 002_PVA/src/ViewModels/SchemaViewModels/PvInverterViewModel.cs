@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using KivaCore.ViewModel;
 using KivaCore.Utils;
 using PVA.Controls;
-using PVA.Main;
 using Lanlevio.SchemaUtils;
 
 namespace PVA.ViewModels.SchemaViewModels
