@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using KivaCore.Utils;
 using ManagedLocale;
-using Lanlevio.SchemaUtils;
 
 namespace PVA.Converters
 {
