@@ -107,5 +107,23 @@ namespace PVA.Properties {
                 this["RecentProjects"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8471/Pva/RoofMeasurementTool/RoofMeasurementToolPvaLoader")]
+        public string RoofMeasurementToolUrl {
+            get {
+                return ((string)(this["RoofMeasurementToolUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8471/epqs/v1/json")]
+        public string ElevationServiceUrl {
+            get {
+                return ((string)(this["ElevationServiceUrl"]));
+            }
+        }
     }
 }

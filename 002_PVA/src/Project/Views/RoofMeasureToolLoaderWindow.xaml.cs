@@ -73,8 +73,9 @@ namespace PVA.Project.Views
                 string.Format(
                     @"username={0}&password={1}", _authUser, _pw, _initXmlState);
             ASCIIEncoding encoding = new ASCIIEncoding();
+            ElevationRetriever.ServiceUrl = Properties.Settings.Default.ElevationServiceUrl;
             this._webBrowser.Navigate(
-                "https://roofloader.example/Pva/RoofMeasurementTool/RoofMeasurementToolPvaLoader",
+                Properties.Settings.Default.RoofMeasurementToolUrl,
                 null, encoding.GetBytes(parameters), "Content-Type: application/x-www-form-urlencoded");
         }
 
