@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Input;
 
 namespace PVA
 {
@@ -10,6 +11,15 @@ namespace PVA
         public static new App Current
         {
             get { return (App)Application.Current; }
+        }
+
+        /// <summary>
+        /// Gives a window the application's commands: the Close command closes it. Windows whose
+        /// base does not call this bind the commands they handle themselves.
+        /// </summary>
+        public void BindAppCommandsToWindow(Window window)
+        {
+            window.CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, (sender, e) => window.Close()));
         }
     }
 }

@@ -417,6 +417,14 @@ namespace PVA.Windows
             // CancelBtnVisibilityConverter.
             CancelText = "PVA:Resources:IDS_No";
         }
+
+        /// <summary>
+        /// OK, Yes or I Agree closes the dialog with DialogResult true, the answer Show returns.
+        /// </summary>
+        private void OkClick(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
         
         /// <summary>
         /// Selection of buttons to be displayed at the bottom.

@@ -1,0 +1,100 @@
+// Stand-in for Syncfusion.Windows.Shared.DoubleTextBox (Syncfusion.Shared.WPF, a paid library):
+// a text box for a number, with the members the program uses: Value, MinValue and MaxValue.
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace Syncfusion.Windows.Shared
+{
+    /// <summary>
+    /// Text box holding a double. Typed text that parses in the current culture sets Value, kept
+    /// within MinValue..MaxValue; leaving the box shows Value again.
+    /// </summary>
+    public class DoubleTextBox : TextBox
+    {
+        public static readonly DependencyProperty ValueProperty =
+            DependencyProperty.Register("Value", typeof(double), typeof(DoubleTextBox),
+                new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                    OnValueChanged, CoerceValue));
+
+        public static readonly DependencyProperty MinValueProperty =
+            DependencyProperty.Register("MinValue", typeof(double), typeof(DoubleTextBox),
+                new PropertyMetadata(double.MinValue, OnLimitChanged));
+
+        public static readonly DependencyProperty MaxValueProperty =
+            DependencyProperty.Register("MaxValue", typeof(double), typeof(DoubleTextBox),
+                new PropertyMetadata(double.MaxValue, OnLimitChanged));
+
+        private bool _typing;
+
+        public DoubleTextBox()
+        {
+            Text = Value.ToString(CultureInfo.CurrentCulture);
+        }
+
+        public double Value
+        {
+            get { return (double)GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
+        }
+
+        public double MinValue
+        {
+            get { return (double)GetValue(MinValueProperty); }
+            set { SetValue(MinValueProperty, value); }
+        }
+
+        public double MaxValue
+        {
+            get { return (double)GetValue(MaxValueProperty); }
+            set { SetValue(MaxValueProperty, value); }
+        }
+
+        private static object CoerceValue(DependencyObject d, object value)
+        {
+            var box = (DoubleTextBox)d;
+            double v = (double)value;
+            if (v < box.MinValue) return box.MinValue;
+            if (v > box.MaxValue) return box.MaxValue;
+            return v;
+        }
+
+        /// <summary>
+        /// New limits pull the value into range and hand the result back to its binding.
+        /// </summary>
+        private static void OnLimitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var box = (DoubleTextBox)d;
+            box.CoerceValue(ValueProperty);
+            BindingExpression binding = box.GetBindingExpression(ValueProperty);
+            if (binding != null)
+                binding.UpdateSource();
+        }
+
+        private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var box = (DoubleTextBox)d;
+            if (!box._typing)
+                box.Text = box.Value.ToString(CultureInfo.CurrentCulture);
+        }
+
+        protected override void OnTextChanged(TextChangedEventArgs e)
+        {
+            base.OnTextChanged(e);
+            double v;
+            if (double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out v))
+            {
+                _typing = true;
+                Value = v;
+                _typing = false;
+            }
+        }
+
+        protected override void OnLostFocus(RoutedEventArgs e)
+        {
+            base.OnLostFocus(e);
+            Text = Value.ToString(CultureInfo.CurrentCulture);
+        }
+    }
+}
