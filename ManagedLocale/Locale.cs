@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
@@ -11,10 +11,12 @@ namespace ManagedLocale
     /// Localized text by key. A key names the assembly, its resource table and the entry,
     /// separated by colons: "PVA:Resources:IDS_Continue" is entry IDS_Continue of table
     /// "Resources" in assembly "PVA". A key that names no text is returned as it is.
+    /// The table is read from the assembly's neutral resources directly, so that no attribute of
+    /// that assembly (e.g. a WPF ThemeInfo) has to be loaded.
     /// </summary>
     public static class Locale
     {
-        private static readonly Dictionary<string, ResourceManager> _tables = new Dictionary<string, ResourceManager>();
+        private static readonly Dictionary<string, ResourceSet> _tables = new Dictionary<string, ResourceSet>();
 
         public static string LoadString(string key)
         {
@@ -23,17 +25,9 @@ namespace ManagedLocale
                 return key;
 
             string text = null;
-            ResourceManager table = GetTable(parts[0], parts[1]);
+            ResourceSet table = GetTable(parts[0], parts[1]);
             if (table != null)
-            {
-                try
-                {
-                    text = table.GetString(parts[2], CultureInfo.CurrentUICulture);
-                }
-                catch (MissingManifestResourceException)
-                {
-                }
-            }
+                text = table.GetString(parts[2]);
             return text ?? key;
         }
 
@@ -50,12 +44,12 @@ namespace ManagedLocale
             return string.Format(LoadString(key), args);
         }
 
-        private static ResourceManager GetTable(string assemblyName, string tableName)
+        private static ResourceSet GetTable(string assemblyName, string tableName)
         {
             string name = assemblyName + "." + tableName;
             lock (_tables)
             {
-                ResourceManager table;
+                ResourceSet table;
                 if (!_tables.TryGetValue(name, out table))
                 {
                     Assembly assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == assemblyName);
@@ -69,7 +63,8 @@ namespace ManagedLocale
                         {
                         }
                     }
-                    table = assembly == null ? null : new ResourceManager(name, assembly);
+                    Stream stream = assembly == null ? null : assembly.GetManifestResourceStream(name + ".resources");
+                    table = stream == null ? null : new ResourceSet(stream);
                     _tables[name] = table;
                 }
                 return table;
