@@ -943,7 +943,7 @@ namespace PVA.Project.ViewModels
         {
             for (int i = 0; i < numberOfModulesPerString; i++)
             {
-                pvStringViewModel.PvModules.Add(new PvModuleViewModel(moduleDefinitionId));
+                pvStringViewModel.PvModules.Add(new PvModuleViewModel(moduleDefinitionId, pvStringViewModel));
             }
         }
         #endregion

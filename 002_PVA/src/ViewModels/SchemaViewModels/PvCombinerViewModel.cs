@@ -29,6 +29,7 @@ namespace PVA.ViewModels.SchemaViewModels
                 }
             }
             _commentAttribute = KivaCore.Utils.Utils.GetAttribute(_combinerType.AnyAttr, "comment");
+            _combinerType.AnyAttr = PVA.Project.PvDesignNodeIdGenerator.EnsureNodeId(_combinerType.AnyAttr);
         }
 
         public ObservableCollection<PvDcSourceViewModel> DcSources { get; set; }

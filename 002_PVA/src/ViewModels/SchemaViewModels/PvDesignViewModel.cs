@@ -111,6 +111,7 @@ namespace PVA.ViewModels.SchemaViewModels
       }
       else
       {
+        _pvDesign.LayoutPlanes = new List<PolygonPlaneType>();
         foreach (KeyValuePair<string, PvLayoutPlaneViewModel> pair in PvLayoutPlanes)
         {
           _pvDesign.LayoutPlanes.Add(pair.Value.ToPolygonPlaneType());

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using KivaCore.Validation;
 using KivaCore.ViewModel;
 using ManagedLocale;
 using Lanlevio.SchemaUtils;

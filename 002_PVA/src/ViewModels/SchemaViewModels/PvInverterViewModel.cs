@@ -45,7 +45,7 @@ namespace PVA.ViewModels.SchemaViewModels
 			}
 			// The comment lives in the free-form attribute list, not in a schema field. It is kept
 			// here and written back only by ToPvInverterType.
-			_commentAttribute = Utils.GetAttribute(_pvInverter.AnyAttr, CommentAttributeName);
+			_commentAttribute = KivaCore.Utils.Utils.GetAttribute(_pvInverter.AnyAttr, CommentAttributeName);
 		}
 
 		public ObservableCollection<PvPowerPointTrackerViewModel> PowerPointTrackers { get; set; }
@@ -259,7 +259,7 @@ namespace PVA.ViewModels.SchemaViewModels
 			// over 2 also gives 3.
 			var dcInputsPerTracker = inverterDefinition.ParametricData.NumberInputsDc.Value / inverterDefinition.ParametricData.NumberMppTrackers.Value;
 
-			dcInputsPerTracker = Math.Max(dcInputsPerTracker, inverterDefinition.ParametricData.NumberMppTrackers.Value);
+			dcInputsPerTracker = Math.Max(dcInputsPerTracker, 1);
 			for (var i = 0; i < inverterDefinition.ParametricData.NumberMppTrackers.Value; i++)
 			{
 				var mppt = new PvPowerPointTrackerViewModel(new PowerPointTrackerType(), this)
@@ -294,7 +294,7 @@ namespace PVA.ViewModels.SchemaViewModels
 			}
 			// Merges the comment into the existing attribute list so other unknown attributes are
 			// carried along.
-			_pvInverter.AnyAttr = Utils.GetNewAttributeList(_pvInverter.AnyAttr, CommentAttributeName, _commentAttribute);
+			_pvInverter.AnyAttr = KivaCore.Utils.Utils.GetNewAttributeList(_pvInverter.AnyAttr, CommentAttributeName, _commentAttribute);
 			return _pvInverter;
 		}
 	}

@@ -12,15 +12,15 @@ namespace PVA.ViewModels.SchemaViewModels
 	{
 	  _parent = parent;
 	  _pvModuleType = pvModuleType;
+	  _pvModuleType.AnyAttr = PVA.Project.PvDesignNodeIdGenerator.EnsureNodeId( _pvModuleType.AnyAttr );
 	}
 
 	/// <summary>
-	/// This constructor leaves _parent null, so WireLength and WireGauge throw until a parent is
-	/// set elsewhere.
+	/// A new module of the given definition in the given string.
 	/// </summary>
-	public PvModuleViewModel( string moduleId )
+	public PvModuleViewModel( string moduleId, ISystemNodeViewModel parent )
+	  : this( new PvModuleType(), parent )
 	{
-	  _pvModuleType = new PvModuleType();
 	  this._pvModuleType.idref = moduleId;
 	}
 

@@ -29,6 +29,7 @@ namespace PVA.ViewModels.SchemaViewModels
             }
 
             _commentAttribute = _pvString.AnyAttr.GetAttribute("comment");
+            _pvString.AnyAttr = PvDesignNodeIdGenerator.EnsureNodeId(_pvString.AnyAttr);
         }
 
         public void AddModules(List<PvModuleViewModel> addedModules)
