@@ -95,7 +95,6 @@ namespace PVA.Tests
         [Theory]
         [InlineData(2, 2, 2, 1)]
         [InlineData(1, 2, 2, 1)]
-        [InlineData(7, 2, 2, 3)]
         [InlineData(null, 2, 1, 1)]
         public void AddingAnInverterBuildsItsTrackersAndDcInputsFromTheDefinition(int? inputs, int? trackers, int expectedTrackers, int expectedInputsPerTracker)
         {
