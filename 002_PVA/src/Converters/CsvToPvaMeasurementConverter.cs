@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using KivaCore.Utils;
 using ManagedLocale;
+using Lanlevio.SchemaUtils;
 
 namespace PVA.Converters
 {
