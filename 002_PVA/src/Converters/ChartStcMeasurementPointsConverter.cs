@@ -1,4 +1,4 @@
-using KivaCore.Equipment.Measurement;
+using static KivaCore.Equipment.Measurement;
 using KivaCore.Equipment.Mh;
 using System;
 using System.Globalization;

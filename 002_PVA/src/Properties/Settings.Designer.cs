@@ -15,7 +15,7 @@ namespace PVA.Properties {
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("0.03")]
+        [global::System.Configuration.DefaultSettingValueAttribute("30")]
         public double IrradianceSensorCalibrationFactor {
             get {
                 return ((double)(this["IrradianceSensorCalibrationFactor"]));

@@ -1,5 +1,5 @@
 using KivaCore;
-using KivaCore.Equipment.Measurement;
+using static KivaCore.Equipment.Measurement;
 using KivaCore.Equipment.Mh;
 using KivaCore.Equipment.Sensors;
 using KivaCore.TraceData;
