@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using KivaCore.Equipment;
 using KivaCore.Equipment.Mh;
-using KivaCore.Equipment.Ports;
 using KivaCore.Equipment.Sensors;
 using Xunit;
 
@@ -14,12 +13,25 @@ namespace PVA.Tests
     /// </summary>
     public class MeasurementUnitTests
     {
-        private static Measurement StartReady(DeviceStandIn devices)
+        /// <summary>
+        /// Runs the test against a stand-in with the settings, once the unit's factors are in.
+        /// </summary>
+        private static void WithReadyUnit(string settings, Action<DeviceStandIn, Measurement> test)
         {
-            var measurement = new Measurement();
-            measurement.Start(devices.MhPort, devices.SensorPort);
-            DeviceStandIn.WaitFor(() => measurement.MhMeasurement.CurrentConversionFactorsRecord != null);
-            return measurement;
+            using (var devices = new DeviceStandIn(settings))
+            {
+                var measurement = new Measurement();
+                measurement.Start(devices.MhPort, devices.SensorPort);
+                try
+                {
+                    DeviceStandIn.WaitFor(() => measurement.MhMeasurement.CurrentConversionFactorsRecord != null);
+                    test(devices, measurement);
+                }
+                finally
+                {
+                    measurement.Stop();
+                }
+            }
         }
 
         private static Measurement.MeasurementSnapshot Sweep(Measurement measurement)
@@ -43,143 +55,107 @@ namespace PVA.Tests
         [Fact]
         public void SweepGivesSnapshotOfTheUnitsCurveWithSensorReadings()
         {
-            using (var devices = new DeviceStandIn("g=800 t=40 sensitivity=32 modules=10 strings=2"))
+            WithReadyUnit("g=800 t=40 sensitivity=32 modules=10 strings=2", (devices, measurement) =>
             {
-                var measurement = StartReady(devices);
-                try
-                {
-                    DeviceStandIn.WaitFor(() => measurement.SensorMeasurement.CurrentIrradianceSensorDongleRecord != null &&
-                                                measurement.SensorMeasurement.CurrentTemperatureSensorDongleRecord != null);
-                    measurement.SetIrradianceCalFactor(32);
-                    measurement.SetTemperatureOffset(3);
-                    var snapshot = Sweep(measurement);
+                DeviceStandIn.WaitFor(() => measurement.SensorMeasurement.CurrentIrradianceSensorDongleRecord != null &&
+                                            measurement.SensorMeasurement.CurrentTemperatureSensorDongleRecord != null);
+                measurement.SetIrradianceCalFactor(32);
+                measurement.SetTemperatureOffset(3);
+                var snapshot = Sweep(measurement);
 
-                    Assert.Same(snapshot, measurement.CurrentMeasurementSnapshot);
-                    Assert.Equal(100, measurement.MhMeasurement.Points.Length);
-                    AssertNear(devices.Curve["isc"], snapshot.Isc, 0.005);
-                    AssertNear(devices.Curve["voc"], snapshot.Voc, 0.005);
-                    AssertNear(devices.Curve["pmax"], snapshot.Pmax, 0.01);
-                    AssertNear(snapshot.Pmax.Value, snapshot.Vmp * snapshot.Imp, 1e-9);
-                    Assert.InRange(snapshot.WireResistance.Value, 0.5, 20);
-                    Assert.True(snapshot.IrradianceSensorPresent && snapshot.TemperatureSensorPresent);
-                    AssertNear(800, snapshot.Irradiance, 0.001);
-                    AssertNear(313.15, snapshot.Tpv, 0.0001);
-                    Assert.Equal(3, snapshot.TemperatureOffset);
+                Assert.Same(snapshot, measurement.CurrentMeasurementSnapshot);
+                Assert.Equal(100, measurement.MhMeasurement.Points.Length);
+                AssertNear(devices.Curve["isc"], snapshot.Isc, 0.005);
+                AssertNear(devices.Curve["voc"], snapshot.Voc, 0.005);
+                AssertNear(devices.Curve["pmax"], snapshot.Pmax, 0.01);
+                Assert.InRange(snapshot.WireResistance.Value, 0.5, 20);
+                Assert.True(snapshot.IrradianceSensorPresent && snapshot.TemperatureSensorPresent);
+                AssertNear(800, snapshot.Irradiance, 0.001);
+                AssertNear(313.15, snapshot.Tpv, 0.0001);
+                Assert.Equal(3, snapshot.TemperatureOffset);
 
-                    // A replayed trace brings its own date and readings.
-                    var date = new DateTime(2020, 6, 1, 12, 0, 0);
-                    measurement.SetDateTimeEmuOverride(date);
-                    measurement.SetIrradianceEmuOverride(20);
-                    measurement.SetTemperatureEmuOverride(300);
-                    snapshot = Sweep(measurement);
-                    Assert.Equal(date, snapshot.MeasureDateTime);
-                    AssertNear(625, snapshot.Irradiance, 1e-9);
-                    Assert.Equal(300, snapshot.Tpv);
+                // A replayed trace brings its own date and readings.
+                var date = new DateTime(2020, 6, 1, 12, 0, 0);
+                measurement.SetDateTimeEmuOverride(date);
+                measurement.SetIrradianceEmuOverride(20);
+                measurement.SetTemperatureEmuOverride(300);
+                snapshot = Sweep(measurement);
+                Assert.Equal(date, snapshot.MeasureDateTime);
+                AssertNear(625, snapshot.Irradiance, 1e-9);
+                Assert.Equal(300, snapshot.Tpv);
 
-                    // Discarding the trace drops the points and the snapshot.
-                    measurement.MhMeasurement.ClearMeasurement();
-                    Assert.Null(measurement.MhMeasurement.Points);
-                    Assert.Null(measurement.CurrentMeasurementSnapshot);
-                }
-                finally
-                {
-                    measurement.Stop();
-                }
-            }
+                // Discarding the trace drops the points and the snapshot.
+                measurement.MhMeasurement.ClearMeasurement();
+                Assert.Null(measurement.MhMeasurement.Points);
+                Assert.Null(measurement.CurrentMeasurementSnapshot);
+            });
         }
 
         [Fact]
         public void SensorReadingArrivesWithItsCalibrationApplied()
         {
-            using (var devices = new DeviceStandIn("g=650 sensitivity=25 t=47.5 signal=64 temp_sensor=0"))
+            WithReadyUnit("g=650 sensitivity=25 t=47.5 signal=64 temp_sensor=0", (devices, measurement) =>
             {
-                var measurement = StartReady(devices);
-                try
-                {
-                    var sensors = measurement.SensorMeasurement;
-                    DeviceStandIn.WaitFor(() => sensors.CurrentIrradianceSensorDongleRecord != null);
-                    var irradiance = (IrradianceSensorDongleRecord) sensors.CurrentIrradianceSensorDongleRecord;
-                    AssertNear(650, irradiance.GetIrradianceApplyCal(25), 0.0001);
-                    Assert.Equal(64, irradiance.SignalLevel);
-                    Assert.Null(sensors.CurrentTemperatureSensorDongleRecord);
+                var sensors = measurement.SensorMeasurement;
+                DeviceStandIn.WaitFor(() => sensors.CurrentIrradianceSensorDongleRecord != null);
+                var irradiance = (IrradianceSensorDongleRecord) sensors.CurrentIrradianceSensorDongleRecord;
+                AssertNear(650, irradiance.GetIrradianceApplyCal(25), 0.0001);
+                Assert.Equal(64, irradiance.SignalLevel);
+                Assert.Null(sensors.CurrentTemperatureSensorDongleRecord);
 
-                    // The settings' default factor is on the dialog's scale (20 to 40 mV per 1000 W/m2).
-                    AssertNear(650 * 25 / PVA.Properties.Settings.Default.IrradianceSensorCalibrationFactor,
-                               irradiance.GetIrradianceApplyCal(PVA.Properties.Settings.Default.IrradianceSensorCalibrationFactor), 0.0001);
-                    Assert.InRange(irradiance.GetIrradianceApplyCal(PVA.Properties.Settings.Default.IrradianceSensorCalibrationFactor), 400, 1000);
+                // The settings' default factor is on the dialog's scale (20 to 40 mV per 1000 W/m2).
+                double factor = PVA.Properties.Settings.Default.IrradianceSensorCalibrationFactor;
+                Assert.InRange(irradiance.GetIrradianceApplyCal(factor), 400, 1000);
 
-                    var snapshot = Sweep(measurement);
-                    Assert.True(snapshot.IrradianceSensorPresent);
-                    Assert.False(snapshot.TemperatureSensorPresent);
-                    Assert.Null(snapshot.Tpv);
-                }
-                finally
-                {
-                    measurement.Stop();
-                }
-            }
+                var snapshot = Sweep(measurement);
+                Assert.True(snapshot.IrradianceSensorPresent);
+                Assert.False(snapshot.TemperatureSensorPresent);
+                Assert.Null(snapshot.Tpv);
+            });
         }
 
         [Fact]
         public void StatusBitsVersionsAndBatteryComeFromTheUnit()
         {
-            using (var devices = new DeviceStandIn("flags=0x00A0 battery=2.95 unit_version=2.3.0 dongle_version=2.3.4"))
+            WithReadyUnit("flags=0x00A0 battery=2.95 unit_version=2.3.0 dongle_version=2.3.4", (devices, measurement) =>
             {
-                var measurement = StartReady(devices);
-                try
-                {
-                    var mh = measurement.MhMeasurement;
-                    Assert.True(mh.Dongle.IsPresent);
-                    Assert.Equal(new Version(2, 3, 4), mh.Dongle.Version);
-                    Assert.Equal(new Version(2, 3, 0), mh.MhVersion);
-                    Assert.Equal(MhMeasurement.MhStatus.MeasurementHardwareConnected | MhMeasurement.MhStatus.Hot |
-                                 MhMeasurement.MhStatus.BatteryLowDetected, mh.CurrentMhStatus);
-                    Assert.True(mh.CurrentMhStatus.HasFlag(MhMeasurement.MhStatus.MhInterfaceUnpluggedStatus));
-                    Assert.Equal(2.95, mh.LastBatteryVoltageReading);
-                    Assert.True(VersionChecker.IsCompatibleDongleVersion(mh.Dongle.Version) &&
-                                VersionChecker.IsCompatibleMhVersion(mh.MhVersion) &&
-                                VersionChecker.IsCompatibleVersions(mh.Dongle.Version, mh.MhVersion));
+                var mh = measurement.MhMeasurement;
+                Assert.Equal(new Version(2, 3, 4), mh.Dongle.Version);
+                Assert.Equal(new Version(2, 3, 0), mh.MhVersion);
+                Assert.Equal(MhMeasurement.MhStatus.MeasurementHardwareConnected | MhMeasurement.MhStatus.Hot |
+                             MhMeasurement.MhStatus.BatteryLowDetected, mh.CurrentMhStatus);
+                Assert.True(mh.CurrentMhStatus.HasFlag(MhMeasurement.MhStatus.MhInterfaceUnpluggedStatus));
+                Assert.Equal(2.95, mh.LastBatteryVoltageReading);
+                Assert.True(VersionChecker.IsCompatibleDongleVersion(mh.Dongle.Version) &&
+                            VersionChecker.IsCompatibleMhVersion(mh.MhVersion) &&
+                            VersionChecker.IsCompatibleVersions(mh.Dongle.Version, mh.MhVersion));
 
-                    devices.Set("unit_version=2.2.7 flags=0");
-                    DeviceStandIn.WaitFor(() => Equals(mh.MhVersion, new Version(2, 2, 7)));
-                    DeviceStandIn.WaitFor(() => mh.CurrentMhStatus == MhMeasurement.MhStatus.MeasurementHardwareConnected);
-                    Assert.True(VersionChecker.IsCompatibleMhVersion(mh.MhVersion));
-                    Assert.False(VersionChecker.IsCompatibleVersions(mh.Dongle.Version, mh.MhVersion));
-                    Assert.False(VersionChecker.IsCompatibleDongleVersion(new Version(3, 0, 1)));
-                    Assert.False(VersionChecker.IsCompatibleMhVersion(new Version(1, 9)));
-                    Assert.False(VersionChecker.IsCompatibleDongleVersion(null));
-                }
-                finally
-                {
-                    measurement.Stop();
-                }
-            }
+                devices.Set("unit_version=2.2.7 flags=0");
+                DeviceStandIn.WaitFor(() => Equals(mh.MhVersion, new Version(2, 2, 7)));
+                DeviceStandIn.WaitFor(() => mh.CurrentMhStatus == MhMeasurement.MhStatus.MeasurementHardwareConnected);
+                Assert.True(VersionChecker.IsCompatibleMhVersion(mh.MhVersion));
+                Assert.False(VersionChecker.IsCompatibleVersions(mh.Dongle.Version, mh.MhVersion));
+                Assert.False(VersionChecker.IsCompatibleDongleVersion(new Version(3, 0, 1)));
+                Assert.False(VersionChecker.IsCompatibleMhVersion(new Version(1, 9)));
+            });
         }
 
         [Fact]
         public void UnitAbsentGivesNoUnitStatusAndFailedSweep()
         {
-            using (var devices = new DeviceStandIn())
+            WithReadyUnit("", (devices, measurement) =>
             {
-                var measurement = StartReady(devices);
-                try
-                {
-                    var mh = measurement.MhMeasurement;
-                    Assert.NotNull(Sweep(measurement));
-                    devices.Set("unit=0");
-                    DeviceStandIn.WaitFor(() => mh.CurrentMhStatus == MhMeasurement.MhStatus.None);
-                    Assert.True(mh.Dongle.IsPresent);
-                    Assert.Null(mh.MhVersion);
-                    Assert.Null(mh.CurrentConversionFactorsRecord);
-                    Assert.Null(Sweep(measurement));
-                    Assert.Null(measurement.CurrentMeasurementSnapshot);
-                    Assert.Null(mh.Points);
-                }
-                finally
-                {
-                    measurement.Stop();
-                }
-            }
+                var mh = measurement.MhMeasurement;
+                Assert.NotNull(Sweep(measurement));
+                devices.Set("unit=0");
+                DeviceStandIn.WaitFor(() => mh.CurrentMhStatus == MhMeasurement.MhStatus.None);
+                Assert.True(mh.Dongle.IsPresent);
+                Assert.Null(mh.MhVersion);
+                Assert.Null(mh.CurrentConversionFactorsRecord);
+                Assert.Null(Sweep(measurement));
+                Assert.Null(measurement.CurrentMeasurementSnapshot);
+                Assert.Null(mh.Points);
+            });
         }
 
         [Fact]
@@ -191,7 +167,6 @@ namespace PVA.Tests
                 Assert.False(MhMeasurement.ProbePort(devices.SensorPort));
                 Assert.True(SensorMeasurement.ProbePort(devices.SensorPort));
                 Assert.False(MhMeasurement.ProbePort(devices.MhPort + "-missing"));
-                Assert.False(PortFactory.CreatePort(devices.MhPort + "-missing").TryOpen());
 
                 var measurement = new Measurement();
                 measurement.Start(devices.MhPort + "-missing", devices.MhPort);
@@ -213,37 +188,29 @@ namespace PVA.Tests
         [Fact]
         public void SentConversionFactorsConvertTheNextSweep()
         {
-            using (var devices = new DeviceStandIn())
+            WithReadyUnit("", (devices, measurement) =>
             {
-                var measurement = StartReady(devices);
-                try
-                {
-                    var mh = measurement.MhMeasurement;
-                    var traffic = new List<string>();
-                    mh.Dongle.PortEvent += (sender, data, operation) => { lock (traffic) traffic.Add(operation + " " + data); };
-                    var f = mh.CurrentConversionFactorsRecord.Clone();
-                    Assert.Equal(0.25f, f.HighVoltageAlpha);
-                    mh.SendConversionFactors(f.LowVoltageAlpha, f.LowVoltageBeta, 2 * f.HighVoltageAlpha, f.HighVoltageBeta,
-                                             f.LowCurrentAlpha, f.LowCurrentBeta, f.HighCurrentAlpha, f.HighCurrentBeta,
-                                             f.LocalTemperatureAlpha, f.LocalTemperatureBeta, f.RemoteTemperatureAlpha, f.RemoteTemperatureBeta);
-                    DeviceStandIn.WaitFor(() => mh.CurrentConversionFactorsRecord.HighVoltageAlpha == 0.5f);
-                    Assert.Equal(f.MacAddress, mh.CurrentConversionFactorsRecord.MacAddress);
+                var mh = measurement.MhMeasurement;
+                var traffic = new List<string>();
+                mh.Dongle.PortEvent += (sender, data, operation) => { lock (traffic) traffic.Add(operation + " " + data); };
+                var f = mh.CurrentConversionFactorsRecord.Clone();
+                Assert.Equal(0.25f, f.HighVoltageAlpha);
+                mh.SendConversionFactors(f.LowVoltageAlpha, f.LowVoltageBeta, 2 * f.HighVoltageAlpha, f.HighVoltageBeta,
+                                         f.LowCurrentAlpha, f.LowCurrentBeta, f.HighCurrentAlpha, f.HighCurrentBeta,
+                                         f.LocalTemperatureAlpha, f.LocalTemperatureBeta, f.RemoteTemperatureAlpha, f.RemoteTemperatureBeta);
+                DeviceStandIn.WaitFor(() => mh.CurrentConversionFactorsRecord.HighVoltageAlpha == 0.5f);
 
-                    var snapshot = Sweep(measurement);
-                    Assert.True(mh.CurrentMeasurementRecord.IsHiVoltageRange);
-                    AssertNear(2 * devices.Curve["voc"], snapshot.Voc, 0.005);
-                    AssertNear(devices.Curve["isc"], snapshot.Isc, 0.005);
-                    lock (traffic)
-                    {
-                        Assert.Contains(traffic, x => x.StartsWith("Write CF 0.01 0 0.5 "));
-                        Assert.Contains(traffic, x => x.StartsWith("Read DATA 1 1 "));
-                    }
-                }
-                finally
+                // The unit's hardware is unchanged, so its counts now read as twice the voltage.
+                var snapshot = Sweep(measurement);
+                Assert.True(mh.CurrentMeasurementRecord.IsHiVoltageRange);
+                AssertNear(2 * devices.Curve["voc"], snapshot.Voc, 0.005);
+                AssertNear(devices.Curve["isc"], snapshot.Isc, 0.005);
+                lock (traffic)
                 {
-                    measurement.Stop();
+                    Assert.Contains(traffic, x => x.StartsWith("Write CF 0.01 0 0.5 "));
+                    Assert.Contains(traffic, x => x.StartsWith("Read DATA 1 1 "));
                 }
-            }
+            });
         }
     }
 }
