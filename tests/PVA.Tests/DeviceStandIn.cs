@@ -51,7 +51,8 @@ namespace PVA.Tests
             _process.StandardInput.Close();
             if (!_process.WaitForExit(3000))
                 _process.Kill();
-            Directory.Delete(_folder, true);
+            if (Directory.Exists(_folder))
+                Directory.Delete(_folder, true);
         }
 
         /// <summary>

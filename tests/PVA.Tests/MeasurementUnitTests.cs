@@ -159,6 +159,17 @@ namespace PVA.Tests
         }
 
         [Fact]
+        public void UnpluggedDongleIsNoLongerPresent()
+        {
+            WithReadyUnit("", (devices, measurement) =>
+            {
+                devices.Dispose();
+                DeviceStandIn.WaitFor(() => !measurement.MhMeasurement.Dongle.IsPresent &&
+                                            measurement.MhMeasurement.CurrentMhStatus == MhMeasurement.MhStatus.None);
+            });
+        }
+
+        [Fact]
         public void EachDongleIsFoundOnItsOwnPortOnly()
         {
             using (var devices = new DeviceStandIn())

@@ -116,6 +116,9 @@ namespace KivaCore.Equipment.Ports
                 {
                     return null;
                 }
+                // Ready but empty: the other end has hung up.
+                if (count == 0)
+                    throw new IOException(PortName + " was hung up");
                 _partialLine.Append(Encoding.ASCII.GetString(_readBuffer, 0, count));
             }
         }
