@@ -2,7 +2,6 @@ using System;
 using System.Text;
 
 using KivaCore.Physics;
-using KivaCore.Physics.PerformanceModel;
 
 using ManagedLocale;
 

@@ -1,6 +1,6 @@
 using KivaCore;
 using ManagedLocale;
-using KivaCore.Physics.PerformanceModel;
+using static KivaCore.Physics.PerformanceModel;
 
 namespace PVA.Project.ViewModels
 {
