@@ -1,8 +1,9 @@
 #!/usr/bin/env python3
 """Stand-in for PVA's serial devices: the IV measurement unit behind its USB wireless dongle
-("mh") and the wireless sensor dongle with an irradiance and a temperature sensor ("sensor").
-Each device is a pseudo-terminal; DIR/mh and DIR/sensor link to them, for the program's port
-settings. Mono's SerialPort opens a pseudo-terminal only with ptyshim.c preloaded (see README).
+("mh"), the wireless sensor dongle with an irradiance and a temperature sensor ("sensor") and the
+Megger insulation tester with its stored tests ("megger"). Each device is a pseudo-terminal;
+DIR/mh, DIR/sensor and DIR/megger link to them, for the program's port settings. Mono's
+SerialPort opens a pseudo-terminal only with ptyshim.c preloaded (see README).
 
 Wire format: ASCII lines ending in '\\n', fields split by one space, numbers in invariant form.
   program -> any dongle: ID?                 -> ID MH|SENSOR <version>
@@ -12,26 +13,36 @@ Wire format: ASCII lines ending in '\\n', fields split by one space, numbers in 
                                                 (raw ADC counts; value = alpha * counts + beta)
                          errors              -> ERR <command> <reason>
   sensor dongle -> program, every period_ms:  IRR <mV> <signal 0-100> and TEMP <deg C> <signal>
+  program -> megger:     ID?                 -> ID MEGGER <version>
+                         DUMP                -> one line every record_ms per stored test:
+                                                REC <no> <yyyy-mm-ddThh:mm:ss> <test V> <insulation MOhm> <duration s>
+                                                then END <count>; any line received stops a dump
 
 Settings are key=value words, given on the command line and as lines on standard input while
 running; after the start and after each input line one JSON line goes to standard output with
 the links and the curve the unit would now measure (isc, voc, imp, vmp, pmax). The program ends
 at the end of its input. The sweep is computed from a single-diode model of `modules` modules in
 series times `strings` in parallel at cell temperature t and irradiance g; the sensors report g
-(as the reference cell's output, g * sensitivity / 1000 mV) and t.
+(as the reference cell's output, g * sensitivity / 1000 mV) and t. The tester holds one test per
+voltage of `megger_tests`, the first at `first_test` and one every `test_interval` s, each passing
+`leakage` uA through the insulation (resistance = test voltage / leakage).
 """
-import json, math, os, pty, select, sys, tempfile, time, tty
+import datetime, json, math, os, pty, select, sys, tempfile, time, tty
 
 S = dict(unit=1, dongle_version='2.3.1', unit_version='2.3.0', flags=0, battery=3.3,
          mac='00:1A:2B:3C:4D:5E', modules=12, strings=1, cells=60, isc=9.5, voc=38.0, n=1.2,
          rs=0.3, rsh=300.0, alpha=0.0005, beta=-0.003, g=1000.0, t=25.0, points=100, sweep_ms=300,
          sensor_version='2.1.0', irr_sensor=1, temp_sensor=1, sensitivity=30.0, signal=80,
          period_ms=500, lva=0.01, lvb=0.0, hva=0.25, hvb=0.0, lca=0.001, lcb=0.0, hca=0.005,
-         hcb=0.0, taa=0.1, tab=-50.0, tpa=0.1, tpb=-50.0)
+         hcb=0.0, taa=0.1, tab=-50.0, tpa=0.1, tpb=-50.0, megger=1, megger_version='1.4',
+         megger_tests='250,500,1000', leakage=0.5, first_test='2024-05-02T09:00:00', test_interval=600,
+         test_s=60, record_ms=20)
 CF_KEYS = ['lva', 'lvb', 'hva', 'hvb', 'lca', 'lcb', 'hca', 'hcb', 'taa', 'tab', 'tpa', 'tpb']
 CONNECTED, IN_PROGRESS = 0x0001, 0x0002
 stored_cf = None      # factors the program wrote into the unit; the hardware keeps S's
 sweep_end = None
+dump = []             # lines of a DUMP still to send, one every record_ms
+dump_next = None
 ADC_MAX = 4095
 
 
@@ -129,6 +140,25 @@ def mh_answer(line):
     return 'ERR %s UNKNOWN' % cmd[0]
 
 
+def megger_answer(line):
+    global dump, dump_next
+    dump, dump_next = [], None
+    if not S['megger']:
+        return None
+    if line == 'ID?':
+        return 'ID MEGGER ' + S['megger_version']
+    if line == 'DUMP':
+        first = datetime.datetime.fromisoformat(S['first_test'])
+        volts = [float(v) for v in S['megger_tests'].split(',') if v]
+        for k, v in enumerate(volts):
+            when = first + datetime.timedelta(seconds=k * S['test_interval'])
+            dump.append('REC %d %s %g %g %d' % (k + 1, when.isoformat(), v, v / S['leakage'], S['test_s']))
+        dump.append('END %d' % len(volts))
+        dump_next = time.monotonic() + S['record_ms'] / 1000
+        return None
+    return 'ERR %s UNKNOWN' % line.split(' ')[0]
+
+
 class Device:
     def __init__(self, name, folder, answer):
         self.master, self.slave = pty.openpty()
@@ -160,12 +190,13 @@ def report(devices):
 
 
 def main():
-    global sweep_end
+    global sweep_end, dump_next
     args = sys.argv[1:]
     folder = args[args.index('--dir') + 1] if '--dir' in args else tempfile.mkdtemp(prefix='pva-devices-')
     apply([a for a in args if '=' in a])
     devices = {'mh': Device('mh', folder, mh_answer),
-               'sensor': Device('sensor', folder, lambda l: 'ID SENSOR ' + S['sensor_version'] if l == 'ID?' else None)}
+               'sensor': Device('sensor', folder, lambda l: 'ID SENSOR ' + S['sensor_version'] if l == 'ID?' else None),
+               'megger': Device('megger', folder, megger_answer)}
     report(devices)
     next_reading = time.monotonic()
     while True:
@@ -179,7 +210,10 @@ def main():
                 devices['sensor'].send('IRR %.4f %d' % (S['g'] * S['sensitivity'] / 1000, S['signal']))
             if S['temp_sensor']:
                 devices['sensor'].send('TEMP %.2f %d' % (S['t'], S['signal']))
-        wait = min([next_reading] + ([sweep_end] if sweep_end else [])) - time.monotonic()
+        if dump_next and now >= dump_next:
+            devices['megger'].send(dump.pop(0))
+            dump_next = now + S['record_ms'] / 1000 if dump else None
+        wait = min([next_reading] + [x for x in (sweep_end, dump_next) if x]) - time.monotonic()
         ready, _, _ = select.select([sys.stdin] + [d.master for d in devices.values()], [], [], max(0.0, wait))
         for d in devices.values():
             if d.master in ready:

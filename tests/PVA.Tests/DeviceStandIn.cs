@@ -10,10 +10,10 @@ using Xunit;
 namespace PVA.Tests
 {
     /// <summary>
-    /// Runs the device stand-in (stubs/devices/pva_devices.py) in a folder of its own: MhPort and
-    /// SensorPort name its dongles, Curve holds what the unit would measure now. Set changes its
-    /// settings while it runs. The test host needs the ioctl shim preloaded (the test project
-    /// builds it and sets LD_PRELOAD through its run settings).
+    /// Runs the device stand-in (stubs/devices/pva_devices.py) in a folder of its own: MhPort,
+    /// SensorPort and MeggerPort name its devices, Curve holds what the unit would measure now.
+    /// Set changes its settings while it runs. The test host needs the ioctl shim preloaded (the
+    /// test project builds it and sets LD_PRELOAD through its run settings).
     /// </summary>
     internal sealed class DeviceStandIn : IDisposable
     {
@@ -33,10 +33,12 @@ namespace PVA.Tests
             ReadReport();
             MhPort = Path.Combine(_folder, "mh");
             SensorPort = Path.Combine(_folder, "sensor");
+            MeggerPort = Path.Combine(_folder, "megger");
         }
 
         public string MhPort { get; private set; }
         public string SensorPort { get; private set; }
+        public string MeggerPort { get; private set; }
         public Dictionary<string, double> Curve { get; private set; }
 
         public void Set(string settings)

@@ -112,7 +112,7 @@ namespace KivaCore.Equipment.Ports
             }
         }
 
-        private static Version Identify(Port port, string kind)
+        internal static Version Identify(Port port, string kind)
         {
             port.WriteLine("ID?");
             DateTime deadline = DateTime.UtcNow.AddMilliseconds(IdTimeoutMs);
