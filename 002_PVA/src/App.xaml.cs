@@ -14,6 +14,11 @@ namespace PVA
         }
 
         /// <summary>
+        /// The user's settings kept in the registry.
+        /// </summary>
+        public RegistrySettings RegistrySettings { get; } = new RegistrySettings();
+
+        /// <summary>
         /// Gives a window the application's commands: the Close command closes it. Windows whose
         /// base does not call this bind the commands they handle themselves.
         /// </summary>

@@ -3,6 +3,7 @@ using Xunit;
 
 namespace PVA.Tests
 {
+    [Collection("EquipmentName")]
     public class EquipmentNameTests
     {
         [Fact]

@@ -187,6 +187,18 @@ namespace PVA.PvDesignTree
                 pvModuleParametricDataSetType.LengthSpecified = true;
             }
 
+            if (moduleData.MaxSystemVoltage.HasValue)
+            {
+                pvModuleParametricDataSetType.MaxSystemVoltage = moduleData.MaxSystemVoltage.Value;
+                pvModuleParametricDataSetType.MaxSystemVoltageSpecified = true;
+            }
+
+            if (moduleData.MaxSystemCurrent.HasValue)
+            {
+                pvModuleParametricDataSetType.MaxSystemCurrent = moduleData.MaxSystemCurrent.Value;
+                pvModuleParametricDataSetType.MaxSystemCurrentSpecified = true;
+            }
+
             if (moduleData.Noct.HasValue)
             {
                 pvModuleParametricDataSetType.Noct = moduleData.Noct.Value;

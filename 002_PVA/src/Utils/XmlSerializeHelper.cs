@@ -18,5 +18,25 @@ namespace PVA.Utils
             using (StringReader reader = new StringReader(xml))
                 return (T)serializer.Deserialize(reader);
         }
+
+        /// <summary>
+        /// Reads an object of type T from an XML file. Throws when the file is missing or is not a T.
+        /// </summary>
+        public static T ReadFromXmlFile<T>(string path)
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            using (FileStream stream = File.OpenRead(path))
+                return (T)serializer.Deserialize(stream);
+        }
+
+        /// <summary>
+        /// Writes the object as XML, replacing the file if it exists.
+        /// </summary>
+        public static void WriteToXmlFile<T>(string path, T obj)
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            using (FileStream stream = File.Create(path))
+                serializer.Serialize(stream, obj);
+        }
     }
 }

@@ -16,6 +16,12 @@ namespace PVA.PvDesignTree.Views
             // declared layout.
             InitializeComponent();
         }
+
+        private void OkClick(object sender, RoutedEventArgs e)
+        {
+            // Only an accepted dialog applies the chosen module.
+            DialogResult = true;
+        }
     }
 
 }
