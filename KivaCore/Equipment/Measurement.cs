@@ -122,8 +122,8 @@ namespace KivaCore.Equipment
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Raised off the UI thread when a sweep has ended; the snapshot is null when the sweep
-        /// failed.
+        /// Raised off the UI thread when a sweep has ended, and on the caller's thread for a
+        /// loaded one (MhMeasurement.LoadMeasure); the snapshot is null when the sweep failed.
         /// </summary>
         public event FinishedMeasurementHandler OnFinishedMeasurement;
 

@@ -16,7 +16,7 @@ namespace PVA.Tests
         /// <summary>
         /// Runs the test against a stand-in with the settings, once the unit's factors are in.
         /// </summary>
-        private static void WithReadyUnit(string settings, Action<DeviceStandIn, Measurement> test)
+        internal static void WithReadyUnit(string settings, Action<DeviceStandIn, Measurement> test)
         {
             using (var devices = new DeviceStandIn(settings))
             {
@@ -34,7 +34,7 @@ namespace PVA.Tests
             }
         }
 
-        private static Measurement.MeasurementSnapshot Sweep(Measurement measurement)
+        internal static Measurement.MeasurementSnapshot Sweep(Measurement measurement)
         {
             Measurement.MeasurementSnapshot result = null;
             var done = new ManualResetEvent(false);
@@ -46,7 +46,7 @@ namespace PVA.Tests
             return result;
         }
 
-        private static void AssertNear(double expected, double? actual, double relative)
+        internal static void AssertNear(double expected, double? actual, double relative)
         {
             Assert.NotNull(actual);
             Assert.InRange(actual.Value, expected - Math.Abs(expected) * relative, expected + Math.Abs(expected) * relative);

@@ -12,7 +12,7 @@ namespace KivaCore.Equipment.Mh
     /// The IV measurement unit, reached through its USB wireless dongle. While started it polls
     /// the unit's status, reads the unit's conversion factors when they are missing, and runs
     /// sweeps: Measure sends "SWEEP", the unit answers with a DATA line of raw counts that the
-    /// factors turn into Points.
+    /// factors turn into Points. LoadMeasure replays a stored sweep the same way.
     /// </summary>
     public class MhMeasurement : INotifyPropertyChanged
     {
@@ -63,7 +63,8 @@ namespace KivaCore.Equipment.Mh
         private bool _sweepPending;
         private DateTime _sweepStart;
         private MhStatus _currentMhStatus;
-        private ConversionFactorsMhDongleRecord _currentConversionFactorsRecord;
+        private ConversionFactorsMhDongleRecord _unitConversionFactorsRecord;
+        private ConversionFactorsMhDongleRecord _loadedConversionFactorsRecord;
         private MeasurementPoint[] _points;
 
         public MhMeasurement()
@@ -75,8 +76,8 @@ namespace KivaCore.Equipment.Mh
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Raised when a sweep has ended, off the caller's thread: Points hold the new curve, or
-        /// null when the sweep failed.
+        /// Raised when a sweep has ended, off the caller's thread (on it for LoadMeasure): Points
+        /// hold the new curve, or null when the sweep failed.
         /// </summary>
         public event EventHandler MeasurementFinished;
 
@@ -111,15 +112,22 @@ namespace KivaCore.Equipment.Mh
         public DateTime? LastBatteryVoltageReadingTime { get; private set; }
 
         /// <summary>
-        /// The connected unit's factors; null until they arrive, and again when the unit goes.
+        /// The factors that go with CurrentMeasurementRecord: a loaded trace's until the next sweep
+        /// or clear, else the connected unit's; the unit's are null until they arrive, and again
+        /// when the unit goes. Sweeps of the unit always use the unit's own.
         /// </summary>
         public ConversionFactorsMhDongleRecord CurrentConversionFactorsRecord
         {
-            get { return _currentConversionFactorsRecord; }
-            private set
+            get { return _loadedConversionFactorsRecord ?? _unitConversionFactorsRecord; }
+        }
+
+        private ConversionFactorsMhDongleRecord UnitConversionFactorsRecord
+        {
+            get { return _unitConversionFactorsRecord; }
+            set
             {
                 lock (_measurementDataLock)
-                    _currentConversionFactorsRecord = value;
+                    _unitConversionFactorsRecord = value;
                 OnPropertyChanged("CurrentConversionFactorsRecord");
             }
         }
@@ -169,13 +177,22 @@ namespace KivaCore.Equipment.Mh
             {
                 if (_sweepPending) return;
                 _sweepPending = (CurrentMhStatus & MhStatus.MeasurementHardwareConnected) != 0 &&
-                                CurrentConversionFactorsRecord != null && Dongle.Send("SWEEP");
+                                UnitConversionFactorsRecord != null && Dongle.Send("SWEEP");
                 _sweepStart = DateTime.UtcNow;
                 failed = !_sweepPending;
             }
             DebugLogger.Write(failed ? "Sweep not started: no measurement unit" : "Sweep started");
             if (failed)
-                ThreadPool.QueueUserWorkItem(state => CompleteSweep(null, null));
+                ThreadPool.QueueUserWorkItem(state => CompleteSweep(null, null, false));
+        }
+
+        /// <summary>
+        /// Replays a stored sweep (see EmulationMh) as if the unit had sent it; MeasurementFinished
+        /// is raised before this returns. Its factors stay the current ones until the next sweep.
+        /// </summary>
+        public void LoadMeasure(ConversionFactorsMhDongleRecord conversionFactors, MeasurementMhDongleRecord measurementRecord)
+        {
+            CompleteSweep(conversionFactors, measurementRecord, true);
         }
 
         public void ClearMeasurement()
@@ -184,12 +201,14 @@ namespace KivaCore.Equipment.Mh
             {
                 CurrentMeasurementRecord = null;
                 _points = null;
+                _loadedConversionFactorsRecord = null;
             }
+            OnPropertyChanged("CurrentConversionFactorsRecord");
             OnPropertyChanged("Points");
         }
 
         /// <summary>
-        /// Stores new factors in the unit; the unit's answer replaces CurrentConversionFactorsRecord.
+        /// Stores new factors in the unit; the unit's answer replaces its factors.
         /// </summary>
         public void SendConversionFactors(float lva, float lvb, float hva, float hvb, float lca, float lcb,
                                           float hca, float hcb, float taa, float tab, float tpa, float tpb)
@@ -203,11 +222,11 @@ namespace KivaCore.Equipment.Mh
             bool connected = (CurrentMhStatus & MhStatus.MeasurementHardwareConnected) != 0;
             if (!Dongle.IsPresent)
                 UpdateStatus(MhStatus.None, null);
-            else if (Dongle.Send("STATUS?") && connected && CurrentConversionFactorsRecord == null)
+            else if (Dongle.Send("STATUS?") && connected && UnitConversionFactorsRecord == null)
                 Dongle.Send("CF?");
             if (_sweepPending && (!Dongle.IsPresent || !connected ||
                                   (DateTime.UtcNow - _sweepStart).TotalMilliseconds > SweepTimeoutMs) && EndPendingSweep())
-                CompleteSweep(null, null);
+                CompleteSweep(null, null, false);
         }
 
         /// <summary>
@@ -236,17 +255,17 @@ namespace KivaCore.Equipment.Mh
                 case "CF":
                     var factors = ConversionFactorsMhDongleRecord.Parse(fields);
                     if (factors != null)
-                        CurrentConversionFactorsRecord = factors;
+                        UnitConversionFactorsRecord = factors;
                     break;
                 case "DATA":
                     var record = MeasurementMhDongleRecord.Parse(fields);
                     if (record != null && EndPendingSweep())
-                        CompleteSweep(CurrentConversionFactorsRecord, record);
+                        CompleteSweep(UnitConversionFactorsRecord, record, false);
                     break;
                 case "ERR":
                     DebugLogger.Write("Measurement unit: " + line);
                     if (fields.Length > 1 && fields[1] == "SWEEP" && EndPendingSweep())
-                        CompleteSweep(null, null);
+                        CompleteSweep(null, null, false);
                     break;
             }
         }
@@ -255,8 +274,8 @@ namespace KivaCore.Equipment.Mh
         {
             MhVersion = mhVersion;
             CurrentMhStatus = status;
-            if ((status & MhStatus.MeasurementHardwareConnected) == 0 && CurrentConversionFactorsRecord != null)
-                CurrentConversionFactorsRecord = null;
+            if ((status & MhStatus.MeasurementHardwareConnected) == 0 && UnitConversionFactorsRecord != null)
+                UnitConversionFactorsRecord = null;
         }
 
         private bool EndPendingSweep()
@@ -271,16 +290,19 @@ namespace KivaCore.Equipment.Mh
 
         /// <summary>
         /// Ends a sweep with the record turned into points by the factors of its
-        /// ranges, or as failed when either is missing; then raises MeasurementFinished.
+        /// ranges, or as failed when either is missing; then raises MeasurementFinished. The
+        /// factors of a loaded sweep become the current ones; any other sweep drops them.
         /// </summary>
-        private void CompleteSweep(ConversionFactorsMhDongleRecord factors, MeasurementMhDongleRecord record)
+        private void CompleteSweep(ConversionFactorsMhDongleRecord factors, MeasurementMhDongleRecord record, bool loaded)
         {
             lock (_measurementDataLock)
             {
+                _loadedConversionFactorsRecord = loaded ? factors : null;
                 CurrentMeasurementRecord = factors == null ? null : record;
                 _points = factors == null || record == null ? null : ToPoints(factors, record);
             }
             DebugLogger.Write(_points == null ? "Sweep failed" : "Sweep done: " + _points.Length + " points");
+            OnPropertyChanged("CurrentConversionFactorsRecord");
             OnPropertyChanged("Points");
             var handler = MeasurementFinished;
             if (handler != null)
