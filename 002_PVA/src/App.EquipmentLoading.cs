@@ -13,12 +13,24 @@ namespace PVA
         private static Task _equipmentLoading;
 
         /// <summary>
-        /// Starts loading both catalogues in the background.
+        /// Starts loading both catalogues in the background; once they are loaded, checks on this
+        /// (the dispatcher's) thread whether the server has newer ones.
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
             _equipmentLoading = Task.WhenAll(Task.Run(() => LoadModuleViewModel.Initialize()), Task.Run(() => LoadInverterViewModel.Initialize()));
+            _equipmentLoading.ContinueWith(task => TryUpdateEquipment(), TaskScheduler.FromCurrentSynchronizationContext());
+        }
+
+        /// <summary>
+        /// Offers the server's module and inverter catalogues when they are newer than the local
+        /// ones. Runs on the dispatcher's thread, where the downloads report their progress and end.
+        /// </summary>
+        private static void TryUpdateEquipment()
+        {
+            new EquipmentDatabaseUpdater(EquipmentDatabaseUpdater.EquipmentDatabaseMode.Modules).TryUpdate();
+            new EquipmentDatabaseUpdater(EquipmentDatabaseUpdater.EquipmentDatabaseMode.Inverters).TryUpdate();
         }
 
         /// <summary>

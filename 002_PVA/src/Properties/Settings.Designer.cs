@@ -125,5 +125,14 @@ namespace PVA.Properties {
                 return ((string)(this["ElevationServiceUrl"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8472/EquipmentData/")]
+        public string EquipmentDataUrl {
+            get {
+                return ((string)(this["EquipmentDataUrl"]));
+            }
+        }
     }
 }
