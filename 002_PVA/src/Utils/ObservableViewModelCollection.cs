@@ -19,6 +19,24 @@ namespace PVA.Utils
 
         #endregion
 
+        #region Constructor
+
+        /// <summary>
+        ///     Creates the view models of the source's items, and follows the source's changes
+        /// </summary>
+        public ObservableViewModelCollection(ObservableCollection<TModel> source, Func<TModel, TViewModel> viewModelFactory)
+        {
+            _source = source;
+            _viewModelFactory = viewModelFactory;
+            foreach (TModel model in _source)
+            {
+                Add(CreateViewModel(model));
+            }
+            _source.CollectionChanged += OnSourceCollectionChanged;
+        }
+
+        #endregion
+
         #region Protected Methods
 
         /// <summary>

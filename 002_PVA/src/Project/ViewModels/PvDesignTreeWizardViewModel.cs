@@ -561,14 +561,14 @@ namespace PVA.Project.ViewModels
         }
 
         /// <summary>
-        /// A string can go under any DC source container, under a tracker when DC inputs are shown,
+        /// A string can go under any DC source container, under a tracker when DC inputs are hidden,
         /// or directly under an inverter when both trackers and DC inputs are hidden.
         /// GetSelectedContainer resolves the matching container for each of these cases.
         /// </summary>
         private bool CanExecuteNewString(object obj)
         {
             if ((SelectedItem is IDcSourceContainer)
-                || (SelectedItem is PvPowerPointTrackerTreeViewModel && IsShowDcInputEnabled)
+                || (SelectedItem is PvPowerPointTrackerTreeViewModel && !IsShowDcInputEnabled)
                 || (SelectedItem is PvInverterTreeViewModel && !IsShowDcInputEnabled && !(SelectedItem as PvInverterTreeViewModel).IsShowPowerPointTracker))
             {
                 return true;
@@ -583,7 +583,7 @@ namespace PVA.Project.ViewModels
         private bool CanExecuteNewCombiner(object obj)
         {
             if ((SelectedItem is IDcSourceContainer)
-                || (SelectedItem is PvPowerPointTrackerTreeViewModel && IsShowDcInputEnabled)
+                || (SelectedItem is PvPowerPointTrackerTreeViewModel && !IsShowDcInputEnabled)
                 || (SelectedItem is PvInverterTreeViewModel && !IsShowDcInputEnabled && !(SelectedItem as PvInverterTreeViewModel).IsShowPowerPointTracker))
             {
                 return true;
@@ -795,6 +795,7 @@ namespace PVA.Project.ViewModels
             }
 
             UpdateCommands();
+            UpdatePvDesignTreeNames();
         }
 
         #endregion

@@ -59,7 +59,7 @@ namespace PVA.PvDesignTree.ViewModels
             get { return _isShowPowerPointTracker; }
         }
 
-        public override ControlTemplate IconTemplate
+        public override object IconTemplate
         {
             get { return PvDesignTreeIcons.InverterTemplate; }
         }

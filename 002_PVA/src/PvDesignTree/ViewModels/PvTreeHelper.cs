@@ -110,7 +110,7 @@ namespace PVA.PvDesignTree.ViewModels
             get { return AggregatedViewModel; }
         }
 
-        public override ControlTemplate IconTemplate
+        public override object IconTemplate
         {
             get
             {

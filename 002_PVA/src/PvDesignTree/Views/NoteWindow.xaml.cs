@@ -11,7 +11,7 @@ namespace PVA.PvDesignTree.Views
     public partial class NoteWindow
     {
         /// <summary>
-        /// Mutable static limit on note length. Nothing in this class enforces it.
+        /// Mutable static limit on note length; the text box takes no more (NoteWindow.xaml).
         /// </summary>
         public static int MaxNoteLen = 200;
 

@@ -1,0 +1,29 @@
+using System.Windows;
+using System.Windows.Input;
+using PVA.Controls;
+
+namespace PVA.Project.Views
+{
+    /// <summary>
+    /// The naming setting of the array navigator (DataContext ArrayNavigatorSettingViewModel).
+    /// </summary>
+    public partial class ArrayNavigatorNamingWindow : ToolWindow
+    {
+        public ArrayNavigatorNamingWindow()
+        {
+            InitializeComponent();
+            Owner = OwnerWindowService.ProjectWizardWindow;
+        }
+
+        private void CloseCommandHandler(object sender, ExecutedRoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void OkClick(object sender, RoutedEventArgs e)
+        {
+            // Only an accepted dialog changes the names.
+            DialogResult = true;
+        }
+    }
+}
