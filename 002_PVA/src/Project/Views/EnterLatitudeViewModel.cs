@@ -159,7 +159,9 @@ namespace PVA.Project.Views
 
                         if (res - Math.Floor(res) > 0)
                         {
-                            return TextBoxMaskBehavior.ReduceFloatPart(res, ProjectSiteInfoWizardItemViewModel.LocationAccuracy).ToString();
+                            double reduced = TextBoxMaskBehavior.ReduceFloatPart(res, ProjectSiteInfoWizardItemViewModel.LocationAccuracy);
+                            // Only a longer fraction is cut; "12.50" stays as typed so 12.501 can be keyed in.
+                            return reduced == res ? strValue : reduced.ToString();
                         }
 
 
