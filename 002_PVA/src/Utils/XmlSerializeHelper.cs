@@ -20,6 +20,19 @@ namespace PVA.Utils
         }
 
         /// <summary>
+        /// The object as XML text, as DeserializeFromXml reads it back.
+        /// </summary>
+        public static string SerializeToXml<T>(T obj)
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            using (StringWriter writer = new StringWriter())
+            {
+                serializer.Serialize(writer, obj);
+                return writer.ToString();
+            }
+        }
+
+        /// <summary>
         /// Reads an object of type T from an XML file. Throws when the file is missing or is not a T.
         /// </summary>
         public static T ReadFromXmlFile<T>(string path)
