@@ -107,24 +107,30 @@ namespace PVA.Project.ViewModels
         /// </summary>
         public void CheckActiveMeasurement()
         {
+            CheckActiveMeasurement(App.Current.Controller.PvaPcProjectZip.MeasureManager);
+        }
+
+        internal void CheckActiveMeasurement(PvaMeasuresManager measureManager)
+        {
             // Nothing to reconcile when no measurement is active.
-            if (!App.Current.Controller.PvaPcProjectZip.MeasureManager.IsActiveMeasurementAssigned())
+            if (!measureManager.IsActiveMeasurementAssigned())
             {
                 return;
             }
 
             List<INodePath> nodesToDelete = new List<INodePath>();
             bool dolistSave = false;
-            List<INodePath> nodesPath = App.Current.Controller.PvaPcProjectZip.MeasureManager.ActiveMeasurement.Nodes;
+            List<INodePath> nodesPath = measureManager.ActiveMeasurement.Nodes;
             for (int i = 0; i < nodesPath.Count; i++)
             {
                 var nodeId = (nodesPath[i] as IMeasureStore).NodeId;
                 bool active = false;
-                // A saved measurement is checked against stored data by node id and timestamp; an
-                // unsaved one can only be checked against what is in the tree.
-                if (App.Current.Controller.PvaPcProjectZip.MeasureManager.IsActiveMeasurementSaved())
+                // A saved measurement is checked against stored data by node id and timestamp and
+                // against the tree; an unsaved one can only be checked against what is in the tree.
+                if (measureManager.IsActiveMeasurementSaved())
                 {
-                    active = App.Current.Controller.PvaPcProjectZip.MeasureManager.FindMeasurement(nodeId, App.Current.Controller.PvaPcProjectZip.MeasureManager.ActiveMeasurement.DateTime);
+                    active = measureManager.FindMeasurement(nodeId, measureManager.ActiveMeasurement.DateTime)
+                             && FindHierarchicalItemViewModel(TreeElementsWithoutSystem, nodeId) != null;
                 }
                 else
                 {      
@@ -138,9 +144,7 @@ namespace PVA.Project.ViewModels
                 else
                 {
                     // Replaces the entry in place by index, so the list is only reassigned here
-                    // and not shrunk until the loop ends. If a saved measurement still exists for
-                    // a node that is gone from the tree, the lookup yields null and null is
-                    // stored.
+                    // and not shrunk until the loop ends.
                     nodesPath[i]=(INodePath)FindHierarchicalItemViewModel(TreeElementsWithoutSystem, nodeId);
                 }
             }
@@ -149,18 +153,18 @@ namespace PVA.Project.ViewModels
             // called then too.
             if (nodesToDelete.Count == nodesPath.Count)
             {
-                App.Current.Controller.PvaPcProjectZip.MeasureManager.ActiveMeasurement.ResetSaveToProject();
+                measureManager.ActiveMeasurement.ResetSaveToProject();
             }
             // Removal happens after the loop so the indexed loop above never sees the list shrink.
             foreach (var dn in nodesToDelete)
             {
                 dolistSave = true;
-                App.Current.Controller.PvaPcProjectZip.MeasureManager.ActiveMeasurement.Nodes.Remove(dn);
+                measureManager.ActiveMeasurement.Nodes.Remove(dn);
             }
             // The manager is told to persist only when something was actually removed.
             if (dolistSave)
             {
-                App.Current.Controller.PvaPcProjectZip.MeasureManager.UpdateActiveMeasurement();
+                measureManager.UpdateActiveMeasurement();
             }
         }
 

@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Input;
 using PVA.Controls;
 using PVA.Project.ViewModels;
+using PVA.PvDesignTree.ViewModels;
 using System.Windows.Controls;
 
 namespace PVA.Project.Views
@@ -102,6 +103,14 @@ namespace PVA.Project.Views
             if (model == null)
                 return;
             model.MeasSelectionChanged();
+        }
+
+        private void ui_pvDesignTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            // The lists exist once Init has run on Loaded.
+            LoadMeasurementViewModel model = DataContext as LoadMeasurementViewModel;
+            if (model != null && model.AllMeasurements != null && e.NewValue != null)
+                model.SelectedItem = e.NewValue as HierarchicalItemViewModel;
         }
 
         private void ui_selectMeasurement1List_MouseDoubleClick(object sender, MouseButtonEventArgs e)
