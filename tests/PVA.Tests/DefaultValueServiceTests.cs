@@ -6,6 +6,7 @@ using Settings = PVA.Properties.Settings;
 
 namespace PVA.Tests
 {
+    [Collection("User settings")]
     public class DefaultValueServiceTests
     {
         [Fact]

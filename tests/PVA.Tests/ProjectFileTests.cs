@@ -24,6 +24,7 @@ namespace PVA.Tests
     /// over the project's design; the tree's owner is a small stand-in for the wizard view model,
     /// which needs the program's controller.
     /// </summary>
+    [Collection("User settings")]
     public class ProjectFileTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "PvaProjectTests" + Guid.NewGuid().ToString("N"));
@@ -126,9 +127,7 @@ namespace PVA.Tests
             Assert.Equal(new object[] { "shaded", "1-1-1-1-2", 8.5 }, new object[] { stored.TraceData.PvMeasurementNote, stored.Path, stored.TraceData.MeasuredIsc });
 
             // The history lists each project once, the last opened first
-            Assert.Equal(new[] { "Site A", "Site B" }, ProjectHistory.Items.Take(2).Select(x => x.Name));
-            Assert.Equal(Path.GetFullPath(setting.FileName), ProjectHistory.Items[0].FilePath);
-            Assert.Single(ProjectHistory.Items, x => x.Name == "Site A");
+            Assert.Equal(new[] { "Site A", "Site B" }, ProjectHistory.Items.Where(x => x.FilePath.StartsWith(_dir)).Select(x => x.Name));
         }
 
         [Fact]

@@ -1,14 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using KivaCore;
+using KivaCore.TraceData;
 using Lanlevio.SchemaUtils;
 using PVA.Project.ViewModels;
 using PVA.PvDesignTree;
 using PVA.PvDesignTree.ViewModels;
+using PVA.ViewModels;
 using PVA.ViewModels.SchemaViewModels;
 using Xunit;
+using Settings = PVA.Properties.Settings;
 
 namespace PVA.Tests
 {
@@ -17,6 +21,7 @@ namespace PVA.Tests
     /// opens a window (AutoFillTreeWindow, LoadInverterView, MessageBox), the steps its OK runs are
     /// called as the window's view model calls them; a method that names a window can't run here.
     /// </summary>
+    [Collection("User settings")]
     public class PvDesignTreeTests
     {
         private class Measurements : IMeasureManager
@@ -207,6 +212,44 @@ namespace PVA.Tests
             Assert.Equal(2, string2.Children.Count);
             Assert.False(new PvDesignModelCounter().Run(new List<HierarchicalItemViewModel> { combiner1.Children[0], string2 }).IsValidForPerformanceModel());
             Assert.False(new PvDesignModelCounter().Run(new List<HierarchicalItemViewModel>()).IsValidForPerformanceModel());
+        }
+        [Fact]
+        public void CheckActiveMeasurementDropsTheNodesThatLeftTheTreeOrTheFile()
+        {
+            var recentProjects = Settings.Default.RecentProjects;
+            string file = Path.GetTempFileName();
+            try
+            {
+                PvDesignViewModel design = PvDesignTreeWizardViewModel.CreatePvDesignType(false, 1, 0, 3, 2, Module, Inverter("I1", 1, 1));
+                var wizard = new PvDesignTreeWizardViewModel(design, true, null);
+                PvaMeasuresManager measures = PvaPcProjectZip.Create(new PvaPcProjectSetting { FileName = file, PvDesignTree = design.ToPvDesignType() }).MeasureManager;
+                HierarchicalItemViewModel[] strings = wizard.TreeRootElement.Children[0].Children.ToArray();
+                var date = new DateTime(2024, 5, 1, 9, 0, 0);
+                foreach (HierarchicalItemViewModel node in strings)
+                    measures.AddMeasurement(new TraceData { DateTime = date }, ((IMeasureStore)node).NodeId, node.Path);
+                measures.ActiveMeasurement = new ActiveMeasurement(date, new TraceData { DateTime = date }, strings.ToList<INodePath>(), "", true);
+
+                // String 3 leaves the tree (its measurement is still stored), string 1's measurement the file
+                Delete(wizard, strings[2], "DeleteString");
+                measures.DeleteMeasurement(date, ((IMeasureStore)strings[0]).NodeId);
+                wizard.CheckActiveMeasurement(measures);
+                Assert.Equal(new INodePath[] { strings[1] }, measures.ActiveMeasurement.Nodes);
+                Assert.True(measures.IsActiveMeasurementSaved());
+
+                // Assigned only: the nodes still in the tree stay; with none left it is neither assigned nor saved
+                measures.ActiveMeasurement = new ActiveMeasurement(date, null, new List<INodePath> { strings[0], strings[2] }, "", false);
+                wizard.CheckActiveMeasurement(measures);
+                Assert.Equal(new INodePath[] { strings[0] }, measures.ActiveMeasurement.Nodes);
+                measures.ActiveMeasurement = new ActiveMeasurement(date, null, new List<INodePath> { strings[2] }, "", true);
+                wizard.CheckActiveMeasurement(measures);
+                Assert.False(measures.IsActiveMeasurementAssigned() || measures.IsActiveMeasurementSaved());
+            }
+            finally
+            {
+                Settings.Default.RecentProjects = recentProjects;
+                Settings.Default.Save();
+                File.Delete(file);
+            }
         }
     }
 }
