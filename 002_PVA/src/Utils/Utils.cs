@@ -18,9 +18,9 @@ using System.Windows.Media;
 
 namespace PVA.Utils
 {
-    class Utils
+    static class Utils
     {
-        public static DependencyObject FindVisualParent(DependencyObject obj, Type type)
+        public static DependencyObject FindVisualParent(this DependencyObject obj, Type type)
         {
             // With no type given, only the immediate visual parent is returned, even if it is
             // null.
@@ -315,7 +315,7 @@ namespace PVA.Utils
         /// A depth-first search that returns the first descendant with the given name; when that
         /// element is not a T, null is returned instead of searching further.
         /// </summary>
-        public static T FindVisualChildByName<T>(DependencyObject parent, string name) where T : DependencyObject
+        public static T FindVisualChildByName<T>(this DependencyObject parent, string name) where T : DependencyObject
         {
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
             {
