@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using System.Windows;
 using PVA.PvDesignTree.ViewModels;
 using PVA.Windows;
 
@@ -16,9 +15,8 @@ namespace PVA
         /// Starts loading both catalogues in the background; once they are loaded, checks on this
         /// (the dispatcher's) thread whether the server has newer ones.
         /// </summary>
-        protected override void OnStartup(StartupEventArgs e)
+        private static void StartEquipmentLoading()
         {
-            base.OnStartup(e);
             _equipmentLoading = Task.WhenAll(Task.Run(() => LoadModuleViewModel.Initialize()), Task.Run(() => LoadInverterViewModel.Initialize()));
             _equipmentLoading.ContinueWith(task => TryUpdateEquipment(), TaskScheduler.FromCurrentSynchronizationContext());
         }

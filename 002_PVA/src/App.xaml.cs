@@ -1,5 +1,15 @@
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using KivaCore;
+using Lanlevio.Equipment;
+using ManagedLocale;
+using PVA.Project;
+using PVA.Windows;
+using SplashDemo;
+using MessageBox = PVA.Windows.MessageBox;
 
 namespace PVA
 {
@@ -18,6 +28,48 @@ namespace PVA
         /// </summary>
         public RegistrySettings RegistrySettings { get; } = new RegistrySettings();
 
+        public DefaultValueService DefaultValueService { get; private set; }
+
+        public Controller Controller { get; private set; }
+
+        /// <summary>
+        /// The service log of the measurement unit's dongle; null until service mode is on.
+        /// </summary>
+        public DebugWindow DebugWindow { get; private set; }
+
+        /// <summary>
+        /// The start, before the main window (StartupUri): the splash, the services, the controller
+        /// with the measurement on the ports of the settings, then the catalogues' load and update
+        /// check.
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            Splasher.Splash = new SplashDemo.SplashScreen();
+            Splasher.ShowSplash();
+            DefaultValueService = new DefaultValueService();
+            Controller = new Controller();
+            Controller.PropertyChanged += ControllerPropertyChanged;
+            Controller.StartMeasurement();
+            StartEquipmentLoading();
+        }
+
+        /// <summary>
+        /// True when the catalogue files are beside the program; otherwise tells which are missing
+        /// and ends the program.
+        /// </summary>
+        public static bool CheckInstallation()
+        {
+            string[] missing = new[] { EquipmentName.ModuleIndex, EquipmentName.ModuleDatabase, EquipmentName.InverterIndex, EquipmentName.InverterDatabase }
+                .Where(x => !File.Exists(Path.Combine(GlobalConstants.EquipmentDataPath, x))).ToArray();
+            if (missing.Length == 0)
+                return true;
+            MessageBox.Show(Locale.FormatString("PVA:Resources:IDS_InstallationBroken", string.Join(", ", missing)),
+                            Locale.LoadString("PVA:Resources:IDS_Error"), MessageBox.ButtonStyle.Ok, MessageBox.MessageBoxIcon.Error);
+            Current.Shutdown();
+            return false;
+        }
+
         /// <summary>
         /// Gives a window the application's commands: the Close command closes it. Windows whose
         /// base does not call this bind the commands they handle themselves.
@@ -25,6 +77,13 @@ namespace PVA
         public void BindAppCommandsToWindow(Window window)
         {
             window.CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, (sender, e) => window.Close()));
+        }
+
+        private void ControllerPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != "IsInServiceMode") return;
+            DebugWindow = new DebugWindow(Controller.Measurement.MhMeasurement);
+            DebugWindow.Show();
         }
     }
 }

@@ -99,6 +99,30 @@ namespace PVA.Properties {
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string MhPortName {
+            get {
+                return ((string)(this["MhPortName"]));
+            }
+            set {
+                this["MhPortName"] = value;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string SensorPortName {
+            get {
+                return ((string)(this["SensorPortName"]));
+            }
+            set {
+                this["SensorPortName"] = value;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
         public global::System.Collections.Specialized.StringCollection RecentProjects {
             get {
                 return ((global::System.Collections.Specialized.StringCollection)(this["RecentProjects"]));

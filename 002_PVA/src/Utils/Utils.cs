@@ -18,9 +18,9 @@ using System.Windows.Media;
 
 namespace PVA.Utils
 {
-    class Utils
+    static class Utils
     {
-        public static DependencyObject FindVisualParent(DependencyObject obj, Type type)
+        public static DependencyObject FindVisualParent(this DependencyObject obj, Type type)
         {
             // With no type given, only the immediate visual parent is returned, even if it is
             // null.
@@ -105,6 +105,33 @@ namespace PVA.Utils
             // untouched.
             if (model == null) return;
 
+            // The wire resistance uses items[0] even when the items differ, although the trace
+            // fields above were written only when all items matched.
+            SetModelInputs(model, traceData, items[0].SystemNodeViewModel.WireGauge, items[0].SystemNodeViewModel.WireLength, App.Current.Controller);
+            traceData.PredictedVoc = model.Voc;
+            traceData.PredictedIoc = model.Ioc;
+            traceData.PredictedIsc = model.Isc;
+            traceData.PredictedVsc = model.Vsc;
+            traceData.PredictedVmpp = model.Vmp;
+            traceData.PredictedImpp = model.Imp;
+            traceData.PredictedPmax = model.Pmax;
+            traceData.PredictedIx = model.Ix;
+            traceData.PredictedVx = model.Vx;
+            traceData.PredictedIxx = model.Ixx;
+            traceData.PredictedVxx = model.Vxx;
+            if (model.Teff != null)
+                traceData.PredictedPvTemperature = (double) model.Teff;
+            traceData.PredictedIrradiance = model.Eeff;
+            // The ratio is a percentage, e.g. 180 W measured against 200 W predicted gives 90.
+            traceData.PerformanceRatio = traceData.MeasuredPmax/model.Pmax*100;
+        }
+
+        /// <summary>
+        /// Sets the model's inputs from the trace's measured values and methods, the wires and the
+        /// controller's module, sensor orientation and sun, then recalculates it once.
+        /// </summary>
+        internal static void SetModelInputs(PerformanceModel model, TraceData traceData, int wireGauge, int wireLength, Controller controller)
+        {
             // Suspends model recalculation while the many inputs are set one by one; it must be
             // turned back on before the single Recalculate below.
             PerformanceModel.SuspendAllModelCalculations = true;
@@ -136,19 +163,17 @@ namespace PVA.Utils
             }
             else
                 model.Emeas = null;
-            // The wire resistance uses items[0] even when the items differ, although the trace
-            // fields above were written only when all items matched.
             WireResistanceModel wireModel = new WireResistanceModel();
-            wireModel.WireGauge = items[0].SystemNodeViewModel.WireGauge;
-            wireModel.WireLength = items[0].SystemNodeViewModel.WireLength;
+            wireModel.WireGauge = wireGauge;
+            wireModel.WireLength = wireLength;
             wireModel.Recalculate();
             model.WireResistance = wireModel.WireResistance;
             model.NumModulesInString = traceData.PvSystemModulesInString;
             model.NumStringsInParallel = traceData.PvSystemStringsInParallel;
 
-            model.Module = App.Current.Controller.SystemSettings.Design.Module;
-            model.IrradianceSensorOrientation = App.Current.Controller.SystemSettings.Sensors.Orientation;
-            SolPos solPos = App.Current.Controller.SolPos;
+            model.Module = controller.SystemSettings.Design.Module;
+            model.IrradianceSensorOrientation = controller.SystemSettings.Sensors.Orientation;
+            SolPos solPos = controller.SolPos;
             if (solPos == null || traceData.PvSystemArraySlope == null)
             {
                 model.Aoi = null;
@@ -168,22 +193,6 @@ namespace PVA.Utils
             }
             PerformanceModel.SuspendAllModelCalculations = false;
             model.Recalculate();
-            traceData.PredictedVoc = model.Voc;
-            traceData.PredictedIoc = model.Ioc;
-            traceData.PredictedIsc = model.Isc;
-            traceData.PredictedVsc = model.Vsc;
-            traceData.PredictedVmpp = model.Vmp;
-            traceData.PredictedImpp = model.Imp;
-            traceData.PredictedPmax = model.Pmax;
-            traceData.PredictedIx = model.Ix;
-            traceData.PredictedVx = model.Vx;
-            traceData.PredictedIxx = model.Ixx;
-            traceData.PredictedVxx = model.Vxx;
-            if (model.Teff != null)
-                traceData.PredictedPvTemperature = (double) model.Teff;
-            traceData.PredictedIrradiance = model.Eeff;
-            // The ratio is a percentage, e.g. 180 W measured against 200 W predicted gives 90.
-            traceData.PerformanceRatio = traceData.MeasuredPmax/model.Pmax*100;
         }
 
         /// <summary>
@@ -193,12 +202,17 @@ namespace PVA.Utils
         /// </summary>
         public static TraceData GetTraceData()
         {
-            MhMeasurement mh = App.Current.Controller.Measurement.MhMeasurement;
+            return GetTraceData(App.Current.Controller);
+        }
+
+        internal static TraceData GetTraceData(Controller controller)
+        {
+            MhMeasurement mh = controller.Measurement.MhMeasurement;
             TraceData traceData = new TraceData();
             lock (mh.MeasurementDataLock)
             {
-                MeasurementSnapshot snapshot = App.Current.Controller.Measurement.CurrentMeasurementSnapshot;
-                PerformanceModel model = App.Current.Controller.PerformanceModel;
+                MeasurementSnapshot snapshot = controller.Measurement.CurrentMeasurementSnapshot;
+                PerformanceModel model = controller.PerformanceModel;
                 ConversionFactorsMhDongleRecord conversionFactors = mh.CurrentConversionFactorsRecord;
                 MeasurementMhDongleRecord measureMhDongleRecord = mh.CurrentMeasurementRecord;
 
@@ -219,7 +233,7 @@ namespace PVA.Utils
                 }
 
                 // Add settings
-                Sensors sensors = App.Current.Controller.SystemSettings.Sensors;
+                Sensors sensors = controller.SystemSettings.Sensors;
 
                 traceData.PvSystemIrradianceMethod = sensors.IrradianceSource;
                 traceData.PvSystemTemperatureMethod = sensors.TemperatureSource;
@@ -247,7 +261,7 @@ namespace PVA.Utils
                     traceData.ModelType = PerformanceModel.GetModelType(model);
                 }
                 // The controller ratio is a fraction, so 0.9 is stored as 90.
-                traceData.PerformanceRatio = App.Current.Controller.PerformanceRatio * 100;
+                traceData.PerformanceRatio = controller.PerformanceRatio * 100;
 
                 // Add conversion factors
                 if (conversionFactors != null)
@@ -315,7 +329,7 @@ namespace PVA.Utils
         /// A depth-first search that returns the first descendant with the given name; when that
         /// element is not a T, null is returned instead of searching further.
         /// </summary>
-        public static T FindVisualChildByName<T>(DependencyObject parent, string name) where T : DependencyObject
+        public static T FindVisualChildByName<T>(this DependencyObject parent, string name) where T : DependencyObject
         {
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
             {
@@ -335,8 +349,8 @@ namespace PVA.Utils
         {
             // The scale is a power of ten that leaves the given number of significant digits
             // before the point; for d = 1234.5 and 3 digits the scale is 10^(3+1-3) = 10, so
-            // rounded = 1230.
-            double scale = Math.Pow(10, Math.Floor(Math.Log10(Math.Abs(d))) + 1 - digits);
+            // rounded = 1230. A zero is scaled as a value of order one (3 digits give "0.00").
+            double scale = Math.Pow(10, Math.Floor(d == 0 ? 0 : Math.Log10(Math.Abs(d))) + 1 - digits);
             double rounded = scale * Math.Truncate(Math.Round(d / scale));
 
             var isNegative = rounded < 0;
