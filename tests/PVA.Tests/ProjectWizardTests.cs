@@ -1,16 +1,24 @@
+using System;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Threading;
 using KivaCore.Model;
+using KivaCore.Physics;
+using KivaCore.PvEquipmentDatabase;
 using Lanlevio.SchemaUtils;
+using PVA.Project;
 using PVA.Project.ViewModels;
 using PVA.Project.Views;
 using PVA.Utils;
+using PVA.ViewModels.SchemaViewModels;
 using Xunit;
+using Settings = PVA.Properties.Settings;
 using Site = PVA.Project.ViewModels.ProjectSiteInfoWizardItemViewModel;
 
 namespace PVA.Tests
 {
+    [Collection("User settings")]
     public class ProjectWizardTests
     {
         private class Defaults : IDefaultValueService
@@ -120,6 +128,58 @@ namespace PVA.Tests
             site.Latitude = null;
             Assert.False(last.IsEnabled);
             Assert.False(wizard.CanMoveNext);
+        }
+
+        [Fact]
+        public void FinishedPagesGiveTheSettingOfTheProjectTheControllerCreates()
+        {
+            StringCollection recentProjects = Settings.Default.RecentProjects;
+            string file = Path.Combine(Path.GetTempPath(), "PvaWizard" + Guid.NewGuid().ToString("N") + PvaPcProjectZip.FileExtension);
+            try
+            {
+                var site = new Site(new Defaults { LastLatitude = 47.5, LastLongitude = -122.25, LastElevation = 20, LastTilt = 30, LastAzimuth = 180 }) { FileName = file, Notes = "south roof" };
+                var setting = new PvaPcProjectSetting();
+                var sensors = ProjectSensorsWizardItemViewModel.CreateNew(setting);
+                sensors.IrradianceSource = PerformanceModel.InputMethod.Manual;
+                sensors.IrradianceManual = 850;
+                var array = ProjectArrayNavigatorWizardItemViewModel.CreateNew();
+
+                // No module picked: the placeholder has no model
+                var blank = new PvaPcProjectSetting();
+                ProjectSuperWizardManager.FillSetting(blank, site, array);
+                Assert.Equal(PerformanceModel.Model.None, blank.MeasureModel);
+
+                // ChangeModuleDefinitionCommand, OK on a module with five-parameter and simple data;
+                // AutoConfigCommand, OK: one inverter with two strings of four modules
+                PvDesignTreeWizardViewModel tree = array.PvDesignTreeWizardViewModel;
+                var module = new PvModuleDefinitionViewModel(new PvModuleDefinitionType { id = "M1", Manufacturer = "Helios Solar", Model = "HS-60" },
+                    new ModuleDefinition { Manufacturer = "Helios Solar", Model = "HS-60", SandiaDefinition = new ModuleDefinition.SandiaModuleDefinition(),
+                                           FiveParameterDefinition = new ModuleDefinition.FiveParameterModuleDefinition { IScRef = 9.5 },
+                                           SimpleDefinition = new ModuleDefinition.SimpleModuleDefinition { PMaxRef = 270 } });
+                tree.LoadModuleViewModel.DefaultModuleDefinition = module;
+                tree.PvDesignViewModel.ChangeModuleDefinition(module);
+                tree.LoadNewPvDesignViewModel(PvDesignTreeWizardViewModel.CreatePvDesignType(false, 1, 0, 2, 4, tree.LoadModuleViewModel.DefaultModuleDefinition,
+                    new PvInverterDefinitionViewModel("Volta", "V5", "V5") { ParametricData = { NumberMppTrackers = 1, NumberInputsDc = 1 } }));
+
+                ProjectSuperWizardManager.FillSetting(setting, site, array);
+                var controller = new Controller();
+                controller.CreateProject(setting);
+                PvaPcProjectSetting created = controller.PvaPcProjectZip.PvaPcProjectSetting;
+                Assert.True(File.Exists(file));
+                Assert.Equal(new object[] { "south roof", 47.5, -122.25, 20.0, 30.0, 180.0, TimeZoneInfo.Local, PerformanceModel.Model.FiveParameter, PerformanceModel.InputMethod.Manual, 850.0 },
+                    new object[] { created.Notes, created.Latitude, created.Longitude, created.Elevation, created.Tilt, created.Azimuth, created.TimeZone, created.MeasureModel, created.Sensors.IrradianceSource, created.Sensors.Irradiance });
+                Assert.Equal("M1", created.PvDesignTree.ModuleDefinitions[0].id);
+                Assert.Equal(2, new PvDesignViewModel(created.PvDesignTree, null).PvInverters[0].PowerPointTrackers[0].DcInputs[0].DcSources.Count);
+                Assert.Same(module.KivaModuleDefinition, controller.SystemSettings.Design.Module);
+                Assert.Same(created.Sensors, controller.SystemSettings.Sensors);
+                Assert.Equal(-122.25, controller.SolPos.Longitude);
+            }
+            finally
+            {
+                Settings.Default.RecentProjects = recentProjects;
+                Settings.Default.Save();
+                File.Delete(file);
+            }
         }
 
         [Fact]

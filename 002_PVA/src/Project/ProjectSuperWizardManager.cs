@@ -1,7 +1,12 @@
+using System;
 using System.Windows;
 using KivaCore.Model;
+using KivaCore.Physics;
+using KivaCore.PvEquipmentDatabase;
+using ManagedLocale;
 using PVA.Project.ViewModels;
 using PVA.Project.Views;
+using MessageBox = PVA.Windows.MessageBox;
 
 namespace PVA.Project
 {
@@ -28,6 +33,63 @@ namespace PVA.Project
 
             siteInfo.SaveDefaults();
             return CreateProject(setting, siteInfo, arrayNavigator);
+        }
+
+        /// <summary>
+        /// Writes the project the pages describe and opens it; a file that can't be written is
+        /// reported and leaves no project created.
+        /// </summary>
+        private static bool CreateProject(PvaPcProjectSetting setting, ProjectSiteInfoWizardItemViewModel siteInfo, ProjectArrayNavigatorWizardItemViewModel arrayNavigator)
+        {
+            FillSetting(setting, siteInfo, arrayNavigator);
+            try
+            {
+                App.Current.Controller.CreateProject(setting);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(Locale.FormatString("PVA:Resources:IDS_ErrorCreatingProjectFileMessage", setting.FileName, ex.Message),
+                    Locale.LoadString("PVA:Resources:IDS_Error"), MessageBox.ButtonStyle.Ok, MessageBox.MessageBoxIcon.Error);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The site page's values and the array page's design and module go into the setting (the
+        /// sensors page writes into it itself), with the model the module has data for.
+        /// </summary>
+        internal static void FillSetting(PvaPcProjectSetting setting, ProjectSiteInfoWizardItemViewModel siteInfo, ProjectArrayNavigatorWizardItemViewModel arrayNavigator)
+        {
+            setting.FileName = siteInfo.FileName;
+            setting.Notes = siteInfo.Notes;
+            setting.Latitude = siteInfo.Latitude;
+            setting.Longitude = siteInfo.Longitude;
+            setting.TimeZone = siteInfo.TimeZone;
+            setting.Tilt = siteInfo.Tilt;
+            setting.Azimuth = siteInfo.Azimuth;
+            setting.Elevation = siteInfo.Elevation;
+            PvDesignTreeWizardViewModel pvDesignTree = arrayNavigator.PvDesignTreeWizardViewModel;
+            setting.PvDesignTree = pvDesignTree.GetPvDesignType();
+            setting.KivaModuleDefinition = pvDesignTree.PvDesignViewModel.ModuleDefinition.KivaModuleDefinition;
+            setting.MeasureModel = GetMeasureModel(setting.KivaModuleDefinition);
+        }
+
+        /// <summary>
+        /// The first module model, in the order of PerformanceModel.Model, the module has values
+        /// for (as the module's view shows them); None for a module without any.
+        /// </summary>
+        private static PerformanceModel.Model GetMeasureModel(ModuleDefinition module)
+        {
+            if (module == null)
+                return PerformanceModel.Model.None;
+            if (module.SandiaDefinition != null && module.SandiaDefinition.HasAtLeastOneNotNullValue())
+                return PerformanceModel.Model.Sandia;
+            if (module.FiveParameterDefinition != null && module.FiveParameterDefinition.HasAtLeastOneNotNullValue())
+                return PerformanceModel.Model.FiveParameter;
+            if (module.SimpleDefinition != null && module.SimpleDefinition.HasAtLeastOneNotNullValue())
+                return PerformanceModel.Model.Simple;
+            return PerformanceModel.Model.None;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace PVA.Project.Views
         /// <summary>
         /// The extension the Browse dialog gives the project file.
         /// </summary>
-        private const string ProjectFileExtension = ".pvaproj";
+        private const string ProjectFileExtension = PvaPcProjectZip.FileExtension;
 
         public ProjectWizardWindow(ProjectWizardViewModel viewModel)
             : base(false)
