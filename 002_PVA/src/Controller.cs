@@ -17,18 +17,25 @@ namespace PVA
     /// open project, the performance model of the active measurement with what it is fed from
     /// (SystemSettings, SolPos, the calibration), the sensor monitor and the service mode.
     /// PropertyChanged names "PvaPcProjectZip", "SystemSettings", "NewProjectCreatedOrLoaded",
-    /// "PerformanceModel" and "IsInServiceMode".
+    /// "Stc", "PerformanceModel" and "IsInServiceMode".
     /// </summary>
     public class Controller : INotifyPropertyChanged
     {
         /// <summary>
         /// The array's short-circuit current and open-circuit voltage at standard test conditions
-        /// (1000 W/m2, 25 degC); null while there is no performance model.
+        /// (1000 W/m2, 25 degC), the measured maximum power point taken to them as the traces tab
+        /// takes the measured points (current by Isc over the measured Isc, voltage by Voc over
+        /// the measured Voc), and the array's maximum power there (the target); null while there
+        /// is no performance model. A new instance after each calculation ("Stc").
         /// </summary>
         public class StcValues
         {
             public double? Isc { get; internal set; }
             public double? Voc { get; internal set; }
+            public double? Imp { get; internal set; }
+            public double? Vmp { get; internal set; }
+            public double? Pmax { get; internal set; }
+            public double? TargetPmax { get; internal set; }
         }
 
         private const double StcIrradiance = 1000;
@@ -245,7 +252,9 @@ namespace PVA
         {
             PerformanceModel = null;
             PerformanceModelLayoutMismatch = layoutMismatch;
-            PerformanceRatio = Stc.Isc = Stc.Voc = null;
+            PerformanceRatio = null;
+            Stc = new StcValues();
+            OnPropertyChanged("Stc");
             OnPropertyChanged("PerformanceModel");
         }
 
@@ -257,7 +266,8 @@ namespace PVA
         public void UpdateCurrentMeasurement()
         {
             Measurement.MeasurementSnapshot snapshot = Measurement.CurrentMeasurementSnapshot;
-            PerformanceRatio = Stc.Isc = Stc.Voc = null;
+            PerformanceRatio = null;
+            Stc = new StcValues();
             if (PerformanceModel != null && snapshot != null)
             {
                 DesignSettings design = SystemSettings.Design;
@@ -280,7 +290,12 @@ namespace PVA
                 stc.TmMeas = StcTemperature;
                 Stc.Isc = stc.Isc;
                 Stc.Voc = stc.Voc;
+                Stc.Imp = snapshot.Imp * stc.Isc / snapshot.Isc;
+                Stc.Vmp = snapshot.Vmp * stc.Voc / snapshot.Voc;
+                Stc.Pmax = Stc.Imp * Stc.Vmp;
+                Stc.TargetPmax = stc.Pmax;
             }
+            OnPropertyChanged("Stc");
             OnPropertyChanged("PerformanceModel");
         }
 

@@ -57,7 +57,7 @@ namespace PVA.Tests
         /// A new project through the controller: one inverter with two strings of four modules of
         /// a 270 W module, the simple model; the tree is built over it as the main window does.
         /// </summary>
-        private PvDesignTreeWizardViewModel CreateProject(Controller controller)
+        internal PvDesignTreeWizardViewModel CreateProject(Controller controller)
         {
             PvDesignViewModel design = PvDesignTreeWizardViewModel.CreatePvDesignType(false, 1, 0, 2, 4,
                 new PvModuleDefinitionViewModel(new PvModuleDefinitionType { id = "M1", Manufacturer = "Test", Model = "TM-270" }, null),
@@ -76,7 +76,7 @@ namespace PVA.Tests
             return new PvDesignTreeWizardViewModel(new PvDesignViewModel(setting.PvDesignTree, setting.KivaModuleDefinition), true, controller.PvaPcProjectZip.MeasureManager);
         }
 
-        private static void WithController(DeviceStandIn devices, Action<Controller> test)
+        internal static void WithController(DeviceStandIn devices, Action<Controller> test)
         {
             Settings.Default.MhPortName = devices.MhPort;
             Settings.Default.SensorPortName = devices.SensorPort;
@@ -195,7 +195,7 @@ namespace PVA.Tests
                     Assert.True(controller.PerformanceModelLayoutMismatch);
                     Assert.Null(controller.PerformanceRatio);
                     Assert.Null(controller.Stc.Isc);
-                    Assert.Equal(new[] { "PerformanceModel" }, changes);
+                    Assert.Equal(new[] { "Stc", "PerformanceModel" }, changes);
                 });
             }
         }

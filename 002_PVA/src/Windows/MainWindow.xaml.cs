@@ -258,7 +258,7 @@ namespace PVA.Windows
         /// </summary>
         private void ControllerPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "PvaPcProjectZip")
+            if (e.PropertyName == "PvaPcProjectZip" && App.Current.Controller.PvaPcProjectZip != null)
             {
                 var pvDesignViewModel = new PvDesignViewModel(App.Current.Controller.PvaPcProjectZip.PvaPcProjectSetting.PvDesignTree,
                     App.Current.Controller.PvaPcProjectZip.PvaPcProjectSetting.KivaModuleDefinition);
@@ -614,6 +614,7 @@ namespace PVA.Windows
                 }
                 App.Current.Controller.PvaPcProjectZip.SaveSnapshot(App.Current.Controller.Measurement.CurrentMeasurementSnapshot);
             }
+            if (App.Current.Controller.PvaPcProjectZip.MeasureManager.ActiveMeasurement == null) return;
 
             // True for a measurement that was assigned with Assign Only but not written to the
             // project file; its nodes are then pre-selected.
@@ -706,6 +707,7 @@ namespace PVA.Windows
         private void LoadMeasurementClick(object sender, RoutedEventArgs e)
         {
             InvokeReversePvTreeSelectStoryBoard();
+            if (App.Current.Controller.PvaPcProjectZip == null) return;
             var loadMeasurementViewModel =
                 new LoadMeasurementViewModel(App.Current.Controller.PvaPcProjectZip.MeasureManager.MeasurementMap,
                                              _sharedPvDesignTreeViewModel);

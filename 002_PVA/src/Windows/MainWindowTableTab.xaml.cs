@@ -41,6 +41,7 @@ namespace PVA.Windows
             // without a null check.
             _envPanel = envPanel;
             _viewModel = vm;
+            _firstTimeLoaded = false;
         }
 
         /// <summary>
@@ -74,7 +75,7 @@ namespace PVA.Windows
 
         private void OnLoaded (Object sender, RoutedEventArgs e)
         {
-            // The first Loaded event is skipped entirely: the panel is not injected and
+            // A Loaded event before Init is skipped entirely: the panel is not injected and
             // DataContext stays unset until the next load.
             if (_firstTimeLoaded)
             {

@@ -50,6 +50,7 @@ namespace PVA.Windows
         {
             _envPanel = envPanel;
             _viewModel = vm;
+            firstTimeLoaded = false;
         }
         
         /// <summary>
@@ -89,8 +90,8 @@ namespace PVA.Windows
         }
 
         /// <summary>
-        /// The first Loaded event is skipped. The panel is attached and the DataContext is set only
-        /// on later loads, after Init has supplied the panel and view model.
+        /// A Loaded event before Init is skipped. The panel is attached and the DataContext is set
+        /// only on loads after Init has supplied the panel and view model.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {

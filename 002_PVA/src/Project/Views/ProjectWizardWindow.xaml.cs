@@ -17,7 +17,7 @@ namespace PVA.Project.Views
         /// <summary>
         /// The extension the Browse dialog gives the project file.
         /// </summary>
-        private const string ProjectFileExtension = ".pvaproj";
+        internal const string ProjectFileExtension = ".pvaproj";
 
         public ProjectWizardWindow(ProjectWizardViewModel viewModel)
             : base(false)
