@@ -22,6 +22,11 @@ namespace PVA
     /// </summary>
     public class PvaPcProjectZip
     {
+        /// <summary>
+        /// The extension the program gives its project files.
+        /// </summary>
+        public const string FileExtension = ".pvaproj";
+
         private const string SettingEntry = "Project.xml";
         private const string ModuleEntry = "Module.bin";
         private const string MeasurementFolder = "Measurements/";

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using KivaCore.Equipment.Mh;
 using ManagedLocale;
 using PVA.Project;
-using PVA.Project.Views;
 using PVA.Properties;
 using PVA.Utils;
 
@@ -56,7 +55,7 @@ namespace PVA.Windows
 
         private void OpenProjectClick(object sender, RoutedEventArgs e)
         {
-            string extension = "*" + ProjectWizardWindow.ProjectFileExtension;
+            string extension = "*" + PvaPcProjectZip.FileExtension;
             string fileName;
             if (FilePaths.GetOpenFilename(Locale.LoadString("PVA:Resources:IDS_OpenProject"),
                                           Locale.FormatString("PVA:Resources:IDS_ProjectFilesFilter", extension) + "|" + extension,

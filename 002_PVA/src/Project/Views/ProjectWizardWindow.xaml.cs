@@ -17,7 +17,7 @@ namespace PVA.Project.Views
         /// <summary>
         /// The extension the Browse dialog gives the project file.
         /// </summary>
-        internal const string ProjectFileExtension = ".pvaproj";
+        private const string ProjectFileExtension = ".pvaproj";
 
         public ProjectWizardWindow(ProjectWizardViewModel viewModel)
             : base(false)
