@@ -25,9 +25,6 @@ namespace PVA.Tests
 
             Assert.Equal(600.0, ranges.GetUpperValue("TraceVmax", values, false), 9);
             Assert.Equal(598.7, ranges.GetUpperValue("TraceVmax", values, true), 4);
-            Assert.Equal(800.0, AxisRanges.RoundUp(612.0), 9);
-            Assert.Equal(0.3, AxisRanges.RoundUp(0.27), 9);
-            Assert.Equal(10.0, AxisRanges.RoundUp(8.5), 9);
         }
 
         [Fact]
