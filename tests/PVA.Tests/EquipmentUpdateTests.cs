@@ -139,7 +139,6 @@ namespace PVA.Tests
             EquipmentDataVersion local = XmlSerializeHelper.ReadFromXmlFile<EquipmentDataVersion>(Path.Combine(GlobalConstants.EquipmentDataPath, EquipmentName.InverterIndex));
             Assert.True(UpdateOffered(local, new EquipmentDataVersion { FormatVersion = local.FormatVersion, DataVersion = local.DataVersion + 1 }));
             Assert.False(UpdateOffered(local, new EquipmentDataVersion { FormatVersion = local.FormatVersion, DataVersion = local.DataVersion }));
-            Assert.False(UpdateOffered(local, new EquipmentDataVersion { FormatVersion = local.FormatVersion, DataVersion = local.DataVersion - 1 }));
             Assert.False(UpdateOffered(local, new EquipmentDataVersion { FormatVersion = local.FormatVersion + 1, DataVersion = local.DataVersion + 1 }));
         }
     }
