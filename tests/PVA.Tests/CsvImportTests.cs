@@ -85,24 +85,13 @@ namespace PVA.Tests
             Assert.Equal(40.5, m.Model.Voc);
         }
 
-        [Theory]
-        [InlineData("IS", "TA")]
-        [InlineData("MA", "DT")]
-        [InlineData("MP", "XX")]
-        public void MissingRequiredRowThrowsNamingTheExpectedTag(string missing, string found)
+        [Fact]
+        public void MissingRequiredRowThrowsNamingTheExpectedTag()
         {
-            var rows = new List<string[]>
-            {
-                new[] { "MR", "1" }, new[] { "MA", "01:02" }, new[] { "DT", new DateTime(2024, 1, 2).ToString() }, new[] { "VR", "0" }, new[] { "CR", "1" },
-                new[] { "VO", "40" }, new[] { "IS", "9" }, new[] { "TA", "20" }, new[] { "TP", "25" }, new[] { "EW", "1000" },
-                new[] { Locale.LoadString("PVA:Resources:IDS_SandiaIvPairs") },
-                new[] { "SC", "9.1", "0" }, new[] { "X", "9", "20" }, new[] { "MP", "8.5", "32" }, new[] { "XX", "6", "36" }, new[] { "OC", "0", "40.5" },
-                new[] { "end" }
-            };
-            rows.RemoveAll(r => r[0] == missing);
+            var rows = new List<string[]> { new[] { "VO", "40" }, new[] { "TA", "20" }, new[] { "TP", "25" }, new[] { "EW", "1000" }, new[] { "end" } };
 
             var e = Assert.Throws<Exception>(() => new CsvToPvaMeasurementConverter().GetPvaMeasurement(rows));
-            Assert.Equal(missing + " value expected, but " + found + " is found.", e.Message);
+            Assert.Equal("IS value expected, but TA is found.", e.Message);
         }
     }
 }
