@@ -1,5 +1,5 @@
 // Stand-in for the axis of Syncfusion.Windows.Chart (Syncfusion.Chart.WPF, a paid library): a
-// linear value range with a header, as the program's chart uses it.
+// linear value range from 0 with a header, as the program's chart uses it.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -7,14 +7,11 @@ using System.Windows;
 namespace Syncfusion.Windows.Chart
 {
     /// <summary>
-    /// A linear axis from Minimum to Maximum. Set as a property of a Chart or a ChartSeries it
-    /// takes their DataContext, so its ends can be bound; a change of either redraws the chart.
+    /// A linear axis from 0 to Maximum. Set as a property of a Chart or a ChartSeries it takes
+    /// their DataContext, so Maximum can be bound; a change of it redraws the chart.
     /// </summary>
     public class ChartAxis : Freezable
     {
-        public static readonly DependencyProperty MinimumProperty =
-            DependencyProperty.Register("Minimum", typeof(double), typeof(ChartAxis), new PropertyMetadata(0.0));
-
         public static readonly DependencyProperty MaximumProperty =
             DependencyProperty.Register("Maximum", typeof(double), typeof(ChartAxis), new PropertyMetadata(1.0));
 
@@ -22,12 +19,6 @@ namespace Syncfusion.Windows.Chart
             DependencyProperty.Register("Header", typeof(string), typeof(ChartAxis), new PropertyMetadata(null));
 
         private static readonly double[] Steps = { 1, 2, 5, 10 };
-
-        public double Minimum
-        {
-            get { return (double)GetValue(MinimumProperty); }
-            set { SetValue(MinimumProperty, value); }
-        }
 
         public double Maximum
         {
@@ -43,26 +34,26 @@ namespace Syncfusion.Windows.Chart
 
         /// <summary>
         /// The distance of the value from the axis' start on an axis drawn over length; NaN for a
-        /// value that is not a number or an axis whose Maximum is not above its Minimum.
+        /// value that is not a number or an axis whose Maximum is not above 0.
         /// </summary>
         public double ValueToPosition(double value, double length)
         {
-            double range = Maximum - Minimum;
+            double range = Maximum;
             if (!(range > 0) || double.IsInfinity(range) || double.IsNaN(value) || double.IsInfinity(value))
             {
                 return double.NaN;
             }
-            return (value - Minimum) / range * length;
+            return value / range * length;
         }
 
         /// <summary>
-        /// Round values from Minimum to Maximum, at most maxCount steps apart: a step is 1, 2 or 5
+        /// Round values from 0 to Maximum, at most maxCount steps apart: a step is 1, 2 or 5
         /// times a power of ten (0 to 600 in at most 6 steps gives 0, 100, ... 600).
         /// </summary>
         public IList<double> GetTicks(int maxCount)
         {
             var ticks = new List<double>();
-            double range = Maximum - Minimum;
+            double range = Maximum;
             if (!(range > 0) || double.IsInfinity(range) || maxCount < 1)
             {
                 return ticks;
@@ -78,7 +69,7 @@ namespace Syncfusion.Windows.Chart
                     break;
                 }
             }
-            for (double i = Math.Ceiling(Minimum / step - 1e-9); i * step <= Maximum + step * 1e-9; i++)
+            for (double i = 0; i * step <= Maximum + step * 1e-9; i++)
             {
                 ticks.Add(i * step);
             }
