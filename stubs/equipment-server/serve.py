@@ -8,8 +8,8 @@ Serves on loopback, under /EquipmentData/ (the names Lanlevio.Equipment.Equipmen
   sakdj4658.zip, sakdj4658i.zip  archives holding the shipped catalogues (Modules.xml, Inverters.xml)
       at their top level as sakdj4658.bin, sakdj4658i.bin
   /EquipmentData/ itself         the list of those names (the program's availability check)
-Usage: python3 serve.py [--port N] [--data DIR] [--newer K]
-  (port default 8472, the program's default; 0 = any free port; DIR default 002_PVA/EquipmentData).
+Usage: python3 serve.py [--port N] [--newer K]
+  (port default 8472, the program's default; 0 = any free port).
 Prints "port N" once listening.
 """
 import argparse, io, os, zipfile
@@ -78,10 +78,9 @@ class Handler(BaseHTTPRequestHandler):
 def main():
     parser = argparse.ArgumentParser()
     parser.add_argument("--port", type=int, default=8472)
-    parser.add_argument("--data", default=DATA)
     parser.add_argument("--newer", type=int, default=1)
     args = parser.parse_args()
-    Handler.files = build_files(args.data, args.newer)
+    Handler.files = build_files(DATA, args.newer)
     server = ThreadingHTTPServer(("127.0.0.1", args.port), Handler)
     print("port %d" % server.server_address[1], flush=True)
     try:

@@ -57,16 +57,12 @@ class Handler(BaseHTTPRequestHandler):
     def do_GET(self):
         url = urllib.parse.urlsplit(self.path)
         query = urllib.parse.parse_qs(url.query)
-        if url.path == LOADER_PATH:
-            return self.loader(query)
         if url.path == ELEVATION_PATH:
             try:
                 lon, lat = float(query["x"][0]), float(query["y"][0])
             except (KeyError, ValueError):
                 return self.send(400, "x and y required", "text/plain")
-            answer = {"location": {"x": lon, "y": lat, "spatialReference": {"wkid": 4326}},
-                      "locationId": 0, "value": elevation(lat, lon)}
-            return self.send(200, json.dumps(answer), "application/json")
+            return self.send(200, json.dumps({"value": elevation(lat, lon)}), "application/json")
         self.send(404, "not found", "text/plain")
 
     def do_POST(self):
