@@ -17,8 +17,6 @@ namespace PVA.Project.ViewModels
     /// </summary>
     public class MainWindowTracesViewModel : ViewModelBase
     {
-        private const double ZeroCelsiusInKelvin = 273.15;
-
         private readonly Controller _controller;
         private PvaMeasuresManager _measureManager;
         private bool _envInputAreaDisplayed;
@@ -168,7 +166,7 @@ namespace PVA.Project.ViewModels
             get { return PhysicsConverter.KelvinToCelcius(_controller.SystemSettings.Sensors.PvTemperature); }
             set
             {
-                _controller.SystemSettings.Sensors.PvTemperature = value + ZeroCelsiusInKelvin;
+                _controller.SystemSettings.Sensors.PvTemperature = value + PhysicsConverter.ZeroCelsiusInKelvin;
                 _controller.UpdateSettingsCaluclations();
             }
         }
