@@ -85,14 +85,8 @@ namespace PVA
         public void AddMeasurement(TraceData traceData, string nodeId, string path)
         {
             var measurement = new PvaNodeMeasurement { NodeId = nodeId, Path = path, TraceData = traceData };
-            PvaGroupedMeasurements group;
-            if (!MeasurementMap.TryGetValue(nodeId, out group))
-            {
-                group = new PvaGroupedMeasurements();
-                MeasurementMap.Add(nodeId, group);
-            }
             _project.WriteMeasurements(new[] { measurement }, new PvaNodeMeasurement[0]);
-            group.Add(measurement);
+            Load(measurement);
         }
 
         /// <summary>
@@ -137,7 +131,7 @@ namespace PVA
         }
 
         /// <summary>
-        /// Adds a measurement read from the project file.
+        /// Adds a measurement read from (or just written to) the project file.
         /// </summary>
         internal void Load(PvaNodeMeasurement measurement)
         {
