@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Input;
 using PVA.Controls;
 
 namespace PVA.Project.Views
@@ -13,11 +12,6 @@ namespace PVA.Project.Views
         {
             InitializeComponent();
             Owner = OwnerWindowService.ProjectWizardWindow;
-        }
-
-        private void CloseCommandHandler(object sender, ExecutedRoutedEventArgs e)
-        {
-            Close();
         }
 
         private void OkClick(object sender, RoutedEventArgs e)
