@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using KivaCore.Equipment.Mh;
 using KivaCore.Equipment.Sensors;
+using KivaCore.Physics;
 
 namespace KivaCore.Equipment
 {
@@ -103,8 +104,6 @@ namespace KivaCore.Equipment
 
         public delegate void FinishedMeasurementHandler(Measurement sender, MeasurementSnapshot snapshot);
 
-        private const double ZeroCelsiusInKelvin = 273.15;
-
         private double? _irradianceCalFactor;
         private double? _temperatureOffset;
         private DateTime? _dateTimeEmuOverride;
@@ -197,7 +196,7 @@ namespace KivaCore.Equipment
                     snapshot = new MeasurementSnapshot(MhMeasurement.Points, _dateTimeEmuOverride ?? DateTime.Now,
                         _irradianceEmuOverride ?? (irradiance == null ? (double?) null : irradiance.Millivolts),
                         _irradianceCalFactor,
-                        _temperatureEmuOverride ?? (temperature == null ? (double?) null : temperature.ProcessTemperature + ZeroCelsiusInKelvin),
+                        _temperatureEmuOverride ?? (temperature == null ? (double?) null : temperature.ProcessTemperature + PhysicsConverter.ZeroCelsiusInKelvin),
                         _temperatureOffset);
                 }
                 CurrentMeasurementSnapshot = snapshot;
