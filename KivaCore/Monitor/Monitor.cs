@@ -159,7 +159,7 @@ namespace KivaCore.Monitor
 
             internal string ToCsv()
             {
-                return Time.ToString(TimeFormat, CultureInfo.InvariantCulture) + "," + Format(Irradiance) + "," + Format(Temperature);
+                return Time.ToString(TimeFormat, CultureInfo.InvariantCulture) + "," + Irradiance.ToInvariantString() + "," + Temperature.ToInvariantString();
             }
 
             internal static MonitorSample FromCsv(string[] cells)
@@ -168,11 +168,6 @@ namespace KivaCore.Monitor
                     throw new FormatException("A monitor log row has three cells: " + string.Join(",", cells));
                 return new MonitorSample(DateTime.ParseExact(cells[0], TimeFormat, CultureInfo.InvariantCulture),
                                          Parse(cells[1]), Parse(cells[2]));
-            }
-
-            private static string Format(double? value)
-            {
-                return value.HasValue ? value.Value.ToString("R", CultureInfo.InvariantCulture) : "";
             }
 
             private static double? Parse(string cell)
