@@ -29,20 +29,6 @@ namespace KivaCore.Equipment.Mh
         }
 
         /// <summary>
-        /// The twelve factors in wire order (voltage, current, temperature; low/local first,
-        /// alpha before beta).
-        /// </summary>
-        internal float[] ToArray()
-        {
-            return new[]
-                       {
-                           LowVoltageAlpha, LowVoltageBeta, HighVoltageAlpha, HighVoltageBeta,
-                           LowCurrentAlpha, LowCurrentBeta, HighCurrentAlpha, HighCurrentBeta,
-                           LocalTemperatureAlpha, LocalTemperatureBeta, RemoteTemperatureAlpha, RemoteTemperatureBeta
-                       };
-        }
-
-        /// <summary>
         /// Reads "CF &lt;mac&gt; &lt;12 factors&gt;"; null for any other line.
         /// </summary>
         internal static ConversionFactorsMhDongleRecord Parse(string[] fields)
