@@ -47,11 +47,6 @@ namespace KivaCore.Equipment.Ports
             get { return _serialPort.PortName; }
         }
 
-        public bool IsOpen
-        {
-            get { return _serialPort.IsOpen; }
-        }
-
         /// <summary>
         /// Opens the port and drops whatever waited in its input buffer; false when the port is
         /// missing or busy.
