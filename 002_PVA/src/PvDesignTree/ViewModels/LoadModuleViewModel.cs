@@ -35,7 +35,7 @@ namespace PVA.PvDesignTree.ViewModels
 
         public LoadModuleViewModel()
         {
-            SaveAsCustomCommand = new DelegateCommand(SaveModuleAsCustom, x => true);
+            SaveAsCustomCommand = new DelegateCommand(SaveModuleAsCustom, x => _selectedManufacturer != null);
             NewCommand = new DelegateCommand(NewInverter, x=> true);
             SelectCommand = new DelegateCommand(SelectModule, x => true);
             EditCommand = new DelegateCommand(Edit, x => _selectedCustomDefinition!= null);
@@ -149,6 +149,7 @@ namespace PVA.PvDesignTree.ViewModels
                 }
 
                 this.OnPropertyChanged("SelectedManufacturer");
+                UpdateCommand();
 
                 OnPropertyChanged("DefaultModuleDefinition");
             }
