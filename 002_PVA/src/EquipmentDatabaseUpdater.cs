@@ -150,6 +150,8 @@ namespace PVA
     {
       // Resets the progress value, which still holds the progress of the earlier index download.
       _downloadDataViewModel.ProgressPercentage = 0;
+      // Clears the index download's Ok, which a throwing ShowDialog would return as the archive's result.
+      _downloadDataViewModel.ResultOfDownload = new DownloadDataViewModel.DownloadResult(DownloadDataViewModel.DownloadResult.ResultCode.Undefined);
       _downloadProgress = new DownloadProgress()
       {
         Title = _mode == EquipmentDatabaseMode.Modules ? ManagedLocale.Locale.LoadString("PVA:Resources:IDS_LoadingEquipmentModuleData") : ManagedLocale.Locale.LoadString("PVA:Resources:IDS_LoadingEquipmentInverterData"),
