@@ -121,8 +121,9 @@ namespace KivaCore.Equipment
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Raised off the UI thread when a sweep has ended, and on the caller's thread for a
-        /// loaded one (MhMeasurement.LoadMeasure); the snapshot is null when the sweep failed.
+        /// Raised off the UI thread when a sweep of the unit has ended; the snapshot is null when
+        /// the sweep failed. A loaded sweep (MhMeasurement.LoadMeasure) only becomes the current
+        /// snapshot.
         /// </summary>
         public event FinishedMeasurementHandler OnFinishedMeasurement;
 
@@ -131,7 +132,8 @@ namespace KivaCore.Equipment
         public SensorMeasurement SensorMeasurement { get; private set; }
 
         /// <summary>
-        /// The last sweep's snapshot; null when there is none or it was cleared.
+        /// The last sweep's snapshot; null when there is none or it was cleared. PropertyChanged
+        /// tells only a new snapshot, not its clearing.
         /// </summary>
         public MeasurementSnapshot CurrentMeasurementSnapshot { get; private set; }
 
@@ -187,8 +189,10 @@ namespace KivaCore.Equipment
         private void OnSweepFinished(object sender, EventArgs e)
         {
             MeasurementSnapshot snapshot = null;
+            bool loaded;
             lock (MhMeasurement.MeasurementDataLock)
             {
+                loaded = MhMeasurement.IsLoaded;
                 if (MhMeasurement.Points != null)
                 {
                     var irradiance = SensorMeasurement.Fresh<IrradianceSensorDongleRecord>(SensorMeasurement.CurrentIrradianceSensorDongleRecord);
@@ -201,9 +205,10 @@ namespace KivaCore.Equipment
                 }
                 CurrentMeasurementSnapshot = snapshot;
             }
-            OnPropertyChanged("CurrentMeasurementSnapshot");
+            if (snapshot != null)
+                OnPropertyChanged("CurrentMeasurementSnapshot");
             var handler = OnFinishedMeasurement;
-            if (handler != null)
+            if (handler != null && !loaded)
                 handler(this, snapshot);
         }
 
@@ -211,7 +216,6 @@ namespace KivaCore.Equipment
         {
             if (e.PropertyName != "Points" || MhMeasurement.Points != null || CurrentMeasurementSnapshot == null) return;
             CurrentMeasurementSnapshot = null;
-            OnPropertyChanged("CurrentMeasurementSnapshot");
         }
 
         private void OnPropertyChanged(string name)

@@ -14,18 +14,22 @@ namespace PVA.Tests
     public class MeasurementUnitTests
     {
         /// <summary>
-        /// Runs the test against a stand-in with the settings, once the unit's factors are in.
+        /// Runs the test against a stand-in with the settings, once the unit's factors are in. No
+        /// change of the snapshot may be told while it is null (the main window reads it then).
         /// </summary>
         internal static void WithReadyUnit(string settings, Action<DeviceStandIn, Measurement> test)
         {
             using (var devices = new DeviceStandIn(settings))
             {
                 var measurement = new Measurement();
+                bool nullTold = false;
+                measurement.PropertyChanged += (sender, e) => nullTold |= measurement.CurrentMeasurementSnapshot == null;
                 measurement.Start(devices.MhPort, devices.SensorPort);
                 try
                 {
                     DeviceStandIn.WaitFor(() => measurement.MhMeasurement.CurrentConversionFactorsRecord != null);
                     test(devices, measurement);
+                    Assert.False(nullTold, "a null snapshot was told");
                 }
                 finally
                 {

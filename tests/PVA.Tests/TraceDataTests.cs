@@ -50,10 +50,12 @@ namespace PVA.Tests
             return (TraceData) serializer.Deserialize(new StringReader(xml.ToString()));
         }
 
+        /// <summary>
+        /// The replayed snapshot; a replay is no new sweep, so it raises no OnFinishedMeasurement.
+        /// </summary>
         private static Measurement.MeasurementSnapshot Replay(Measurement measurement, TraceData td)
         {
-            Measurement.MeasurementSnapshot result = null;
-            Measurement.FinishedMeasurementHandler handler = (sender, snapshot) => result = snapshot;
+            Measurement.FinishedMeasurementHandler handler = (sender, snapshot) => Assert.True(false, "a replay ended as a sweep");
             measurement.OnFinishedMeasurement += handler;
             measurement.SetDateTimeEmuOverride(td.DateTime);
             measurement.SetIrradianceEmuOverride(td.MeasuredIrradianceNoCal);
@@ -65,7 +67,7 @@ namespace PVA.Tests
             measurement.SetIrradianceEmuOverride(null);
             measurement.SetTemperatureEmuOverride(null);
             measurement.OnFinishedMeasurement -= handler;
-            return result;
+            return measurement.CurrentMeasurementSnapshot;
         }
 
         [Fact]

@@ -76,8 +76,8 @@ namespace KivaCore.Equipment.Mh
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Raised when a sweep has ended, off the caller's thread (on it for LoadMeasure): Points
-        /// hold the new curve, or null when the sweep failed.
+        /// Raised when a sweep has ended, off the caller's thread (on it for LoadMeasure, with
+        /// IsLoaded set): Points hold the new curve, or null when the sweep failed.
         /// </summary>
         public event EventHandler MeasurementFinished;
 
@@ -133,6 +133,11 @@ namespace KivaCore.Equipment.Mh
         }
 
         public MeasurementMhDongleRecord CurrentMeasurementRecord { get; private set; }
+
+        /// <summary>
+        /// True when the last sweep was a replayed one (LoadMeasure), not the unit's.
+        /// </summary>
+        public bool IsLoaded { get; private set; }
 
         /// <summary>
         /// The last sweep's curve in the order measured; null when there is none.
@@ -298,6 +303,7 @@ namespace KivaCore.Equipment.Mh
             lock (_measurementDataLock)
             {
                 _loadedConversionFactorsRecord = loaded ? factors : null;
+                IsLoaded = loaded;
                 CurrentMeasurementRecord = factors == null ? null : record;
                 _points = factors == null || record == null ? null : ToPoints(factors, record);
             }

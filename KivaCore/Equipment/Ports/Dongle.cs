@@ -61,6 +61,8 @@ namespace KivaCore.Equipment.Ports
                 PortName = portName;
                 _run = run;
             }
+            // Without a port name (none chosen yet) the dongle stays absent.
+            if (string.IsNullOrEmpty(portName)) return;
             new Thread(() => Run(portName, run.Token)) { IsBackground = true, Name = _kind + " dongle" }.Start();
         }
 
