@@ -33,7 +33,8 @@ namespace PVA
         public Controller Controller { get; private set; }
 
         /// <summary>
-        /// The service log of the measurement unit's dongle; null until service mode is on.
+        /// The service log of the measurement unit's dongle; null until service mode is on, and
+        /// again once it is closed (Alt+F4; its close button only hides it).
         /// </summary>
         public DebugWindow DebugWindow { get; private set; }
 
@@ -82,8 +83,21 @@ namespace PVA
         private void ControllerPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName != "IsInServiceMode") return;
-            DebugWindow = new DebugWindow(Controller.Measurement.MhMeasurement);
+            ShowDebugWindow();
+        }
+
+        /// <summary>
+        /// Shows the debug window, a new one when there is none.
+        /// </summary>
+        public void ShowDebugWindow()
+        {
+            if (DebugWindow == null)
+            {
+                DebugWindow = new DebugWindow(Controller.Measurement.MhMeasurement);
+                DebugWindow.Closed += (sender, e) => DebugWindow = null;
+            }
             DebugWindow.Show();
+            DebugWindow.Activate();
         }
     }
 }

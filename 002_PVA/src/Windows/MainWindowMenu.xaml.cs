@@ -128,13 +128,12 @@ namespace PVA.Windows
         }
 
         /// <summary>
-        /// Shows the service log again after it was hidden (App opens it when service mode turns
-        /// on through the about box).
+        /// Shows the service log again after it was hidden or closed (App opens it when service
+        /// mode turns on through the about box).
         /// </summary>
         private void DebugWindowClick(object sender, RoutedEventArgs e)
         {
-            App.Current.DebugWindow.Show();
-            App.Current.DebugWindow.Activate();
+            App.Current.ShowDebugWindow();
         }
 
         private void AboutClick(object sender, RoutedEventArgs e)
