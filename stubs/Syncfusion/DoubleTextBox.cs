@@ -1,5 +1,6 @@
 // Stand-in for Syncfusion.Windows.Shared.DoubleTextBox (Syncfusion.Shared.WPF, a paid library):
 // a text box for a number, with the members the program uses: Value, MinValue and MaxValue.
+using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
@@ -8,14 +9,14 @@ using System.Windows.Data;
 namespace Syncfusion.Windows.Shared
 {
     /// <summary>
-    /// Text box holding a double. Typed text that parses in the current culture sets Value, kept
-    /// within MinValue..MaxValue; leaving the box shows Value again.
+    /// Text box holding a double, or null while it is empty. Typed text that parses in the current
+    /// culture sets Value, kept within MinValue..MaxValue; leaving the box shows Value again.
     /// </summary>
     public class DoubleTextBox : TextBox
     {
         public static readonly DependencyProperty ValueProperty =
-            DependencyProperty.Register("Value", typeof(double), typeof(DoubleTextBox),
-                new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+            DependencyProperty.Register("Value", typeof(double?), typeof(DoubleTextBox),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                     OnValueChanged, CoerceValue));
 
         public static readonly DependencyProperty MinValueProperty =
@@ -28,14 +29,9 @@ namespace Syncfusion.Windows.Shared
 
         private bool _typing;
 
-        public DoubleTextBox()
+        public double? Value
         {
-            Text = Value.ToString(CultureInfo.CurrentCulture);
-        }
-
-        public double Value
-        {
-            get { return (double)GetValue(ValueProperty); }
+            get { return (double?)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
         }
 
@@ -54,7 +50,7 @@ namespace Syncfusion.Windows.Shared
         private static object CoerceValue(DependencyObject d, object value)
         {
             var box = (DoubleTextBox)d;
-            double v = (double)value;
+            var v = (double?)value;
             if (v < box.MinValue) return box.MinValue;
             if (v > box.MaxValue) return box.MaxValue;
             return v;
@@ -76,17 +72,18 @@ namespace Syncfusion.Windows.Shared
         {
             var box = (DoubleTextBox)d;
             if (!box._typing)
-                box.Text = box.Value.ToString(CultureInfo.CurrentCulture);
+                box.Text = Convert.ToString(box.Value, CultureInfo.CurrentCulture);
         }
 
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
             base.OnTextChanged(e);
-            double v;
-            if (double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out v))
+            double v = 0;
+            bool empty = string.IsNullOrWhiteSpace(Text);
+            if (empty || double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out v))
             {
                 _typing = true;
-                Value = v;
+                Value = empty ? (double?)null : v;
                 _typing = false;
             }
         }
@@ -94,7 +91,7 @@ namespace Syncfusion.Windows.Shared
         protected override void OnLostFocus(RoutedEventArgs e)
         {
             base.OnLostFocus(e);
-            Text = Value.ToString(CultureInfo.CurrentCulture);
+            Text = Convert.ToString(Value, CultureInfo.CurrentCulture);
         }
     }
 }

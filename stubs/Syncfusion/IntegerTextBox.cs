@@ -1,12 +1,11 @@
 // Stand-in for Syncfusion.Windows.Shared.IntegerTextBox (Syncfusion.Shared.WPF, a paid library):
-// the program only places it (DebugWindow), so it is a text box that takes digits alone.
+// the DoubleTextBox stand-in (Value, MinValue, MaxValue) that takes digits alone.
 using System.Linq;
-using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace Syncfusion.Windows.Shared
 {
-    public class IntegerTextBox : TextBox
+    public class IntegerTextBox : DoubleTextBox
     {
         /// <summary>
         /// Typed text other than digits (and a leading minus sign) is refused.
