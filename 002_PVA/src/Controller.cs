@@ -235,13 +235,16 @@ namespace PVA
         #region performance model
         /// <summary>
         /// The project's model for the layout in SystemSettings.Design, fed from the current
-        /// measurement.
+        /// measurement. A saved active measurement of a sweep is stored again with its prediction;
+        /// a loaded one stays as it is stored.
         /// </summary>
         public void CreatePerformanceModel()
         {
             PerformanceModel = PerformanceModel.Create(PvaPcProjectZip.PvaPcProjectSetting.MeasureModel);
             PerformanceModelLayoutMismatch = false;
             UpdateCurrentMeasurement();
+            if (!Measurement.MhMeasurement.IsLoaded && PvaPcProjectZip.MeasureManager.IsActiveMeasurementSaved())
+                Utils.Utils.ResaveActiveMeasurementTraceData(this);
         }
 
         /// <summary>

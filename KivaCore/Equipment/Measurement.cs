@@ -165,6 +165,22 @@ namespace KivaCore.Equipment
             _temperatureOffset = temperatureOffset;
         }
 
+        /// <summary>
+        /// The current snapshot taken again with another calibration, as if its sweep had had it;
+        /// nothing without a snapshot.
+        /// </summary>
+        public void RecalibrateSnapshot(double? irradianceCalFactor, double? temperatureOffset)
+        {
+            lock (MhMeasurement.MeasurementDataLock)
+            {
+                MeasurementSnapshot s = CurrentMeasurementSnapshot;
+                if (s == null) return;
+                CurrentMeasurementSnapshot = new MeasurementSnapshot(MhMeasurement.Points, s.MeasureDateTime, s.IrradianceNoCal,
+                                                                     irradianceCalFactor, s.Tpv, temperatureOffset);
+            }
+            OnPropertyChanged("CurrentMeasurementSnapshot");
+        }
+
         public void SetDateTimeEmuOverride(DateTime? dateTime)
         {
             _dateTimeEmuOverride = dateTime;

@@ -3,15 +3,19 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using KivaCore.Equipment;
+using KivaCore.Equipment.Mh.Emulation;
 using KivaCore.Equipment.Sensors;
 using KivaCore.Physics;
 using KivaCore.PvEquipmentDatabase;
+using KivaCore.TraceData;
 using Lanlevio.SchemaUtils;
 using PVA.Converters;
 using PVA.Project.ViewModels;
 using PVA.PvDesignTree;
 using PVA.PvDesignTree.ViewModels;
+using PVA.ViewModels;
 using PVA.ViewModels.SchemaViewModels;
 using Xunit;
 using Settings = PVA.Properties.Settings;
@@ -196,6 +200,50 @@ namespace PVA.Tests
                     Assert.Null(controller.PerformanceRatio);
                     Assert.Null(controller.Stc.Isc);
                     Assert.Equal(new[] { "Stc", "PerformanceModel" }, changes);
+                });
+            }
+        }
+
+        [Fact]
+        public void SavedMeasurementIsStoredAgainWithItsPredictionAndAdjustmentsButNotWhenLoaded()
+        {
+            using (var devices = new DeviceStandIn("g=800 t=40 sensitivity=32 modules=4 strings=2"))
+            {
+                WithController(devices, controller =>
+                {
+                    PvDesignTreeWizardViewModel tree = CreateProject(controller);
+                    MeasurementUnitTests.Sweep(controller.Measurement);
+
+                    // MainWindow: Assign & Save to the first string (AssignAndSaveMeasurement), then
+                    // ActiveMeasurementPropChanged makes the string's model
+                    PvaMeasuresManager manager = controller.PvaPcProjectZip.MeasureManager;
+                    HierarchicalItemViewModel node = tree.TreeRootElement.Children[0].Children[0];
+                    string nodeId = ((IMeasureStore)node).NodeId, file = controller.PvaPcProjectZip.PvaPcProjectSetting.FileName;
+                    TraceData td = Utils.Utils.GetTraceData(controller);
+                    Assert.Null(td.PredictedPmax);
+                    manager.AddMeasurement(td, nodeId, node.Path);
+                    manager.ActiveMeasurement = new ActiveMeasurement(td.DateTime, td, new List<INodePath> { node }, "", true);
+                    controller.SystemSettings.Design.NumModulesInString = 4;
+                    controller.SystemSettings.Design.NumStringsInParallel = 1;
+                    controller.CreatePerformanceModel();
+                    Func<TraceData> stored = () => PvaPcProjectZip.Open(file).MeasureManager.MeasurementMap[nodeId].Measurements.Single().TraceData;
+                    double? predicted = controller.PerformanceModel.Pmax;
+                    Assert.Equal(predicted, stored().PredictedPmax);
+
+                    // The environment-input panel's calibration dialog
+                    new MainWindowTracesViewModel(controller).UpdateSensorCalInputs(40, 2);
+                    td = stored();
+                    Assert.Equal(new double?[] { 40, 2 }, new[] { td.IrradianceCalFactor, td.TemperatureOffset });
+                    Assert.Equal(controller.PerformanceModel.Pmax, td.PredictedPmax);
+                    Assert.True(td.PredictedPmax < predicted);
+
+                    // MainWindow.LoadMeasurementClick: the replay and its model leave the file as it is
+                    DateTime written = File.GetLastWriteTimeUtc(file);
+                    Thread.Sleep(1100);
+                    controller.Measurement.MhMeasurement.LoadMeasure(EmulationMh.CreateConversionFactorsRecord(td), EmulationMh.CreateMeasurementRecord(td));
+                    manager.ActiveMeasurement = new ActiveMeasurement(td.DateTime, td, new List<INodePath> { node }, "", true);
+                    controller.CreatePerformanceModel();
+                    Assert.Equal(written, File.GetLastWriteTimeUtc(file));
                 });
             }
         }

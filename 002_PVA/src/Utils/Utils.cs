@@ -297,16 +297,16 @@ namespace PVA.Utils
         /// Rebuilds the active measurement's trace from the current live state and stores it again
         /// under each of its nodes; measurements not yet saved to the project file are skipped.
         /// </summary>
-        public static void ResaveActiveMeasurementTraceData()
+        public static void ResaveActiveMeasurementTraceData(Controller controller)
         {
-            PvaMeasuresManager measureManager = App.Current.Controller.PvaPcProjectZip.MeasureManager;
+            PvaMeasuresManager measureManager = controller.PvaPcProjectZip.MeasureManager;
             if (!measureManager.ActiveMeasurement.IsSavedToProjectFile())
                 return;
 
             // The node list is copied first, because deleting a measurement may change the live
             // collection.
             var nodes = measureManager.ActiveMeasurement.Nodes.Cast<HierarchicalItemViewModel>().ToList();
-            measureManager.ActiveMeasurement.TraceData = GetTraceData();
+            measureManager.ActiveMeasurement.TraceData = GetTraceData(controller);
             measureManager.ActiveMeasurement.TraceData.PvMeasurementNote = measureManager.ActiveMeasurement.Note;
 
             // All old entries are deleted before any are added, so an add never meets an entry
@@ -314,13 +314,13 @@ namespace PVA.Utils
             foreach (HierarchicalItemViewModel node in nodes)
             {
                 IMeasureStore store = node as IMeasureStore;
-                App.Current.Controller.PvaPcProjectZip.MeasureManager.DeleteMeasurement(
+                controller.PvaPcProjectZip.MeasureManager.DeleteMeasurement(
                     measureManager.ActiveMeasurement.DateTime, store.NodeId);
             }
             foreach (HierarchicalItemViewModel node in nodes)
             {
                 IMeasureStore store = node as IMeasureStore;
-                App.Current.Controller.PvaPcProjectZip.MeasureManager.AddMeasurement(
+                controller.PvaPcProjectZip.MeasureManager.AddMeasurement(
                     measureManager.ActiveMeasurement.TraceData, store.NodeId, node.Path);
             }
         }

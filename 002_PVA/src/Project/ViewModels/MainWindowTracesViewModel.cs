@@ -131,7 +131,7 @@ namespace PVA.Project.ViewModels
             set
             {
                 _controller.SystemSettings.Sensors.IrradianceSource = value ? PerformanceModel.InputMethod.Manual : PerformanceModel.InputMethod.Measured;
-                _controller.UpdateSettingsCaluclations();
+                UpdateCalculations();
             }
         }
 
@@ -144,7 +144,7 @@ namespace PVA.Project.ViewModels
             set
             {
                 _controller.SystemSettings.Sensors.Irradiance = value;
-                _controller.UpdateSettingsCaluclations();
+                UpdateCalculations();
             }
         }
 
@@ -154,7 +154,7 @@ namespace PVA.Project.ViewModels
             set
             {
                 _controller.SystemSettings.Sensors.TemperatureSource = value ? PerformanceModel.InputMethod.Manual : PerformanceModel.InputMethod.Measured;
-                _controller.UpdateSettingsCaluclations();
+                UpdateCalculations();
             }
         }
 
@@ -167,7 +167,7 @@ namespace PVA.Project.ViewModels
             set
             {
                 _controller.SystemSettings.Sensors.PvTemperature = value + PhysicsConverter.ZeroCelsiusInKelvin;
-                _controller.UpdateSettingsCaluclations();
+                UpdateCalculations();
             }
         }
 
@@ -188,13 +188,26 @@ namespace PVA.Project.ViewModels
         }
 
         /// <summary>
-        /// The calibration chosen in the sensor calibration dialog becomes the prediction's.
+        /// The calibration chosen in the sensor calibration dialog becomes the prediction's and the
+        /// current sweep's.
         /// </summary>
         public void UpdateSensorCalInputs(double irradianceCalibrationFactor, double cellTOffset)
         {
             _controller.ActiveIrradianceCalibrationFactor = irradianceCalibrationFactor;
             _controller.ActiveTemperatureOffset = cellTOffset;
+            _controller.Measurement.RecalibrateSnapshot(irradianceCalibrationFactor, cellTOffset);
+            UpdateCalculations();
+        }
+
+        /// <summary>
+        /// The prediction follows the panel's inputs, and a saved active measurement is stored
+        /// again with them.
+        /// </summary>
+        private void UpdateCalculations()
+        {
             _controller.UpdateSettingsCaluclations();
+            if (_measureManager != null && _measureManager.IsActiveMeasurementSaved())
+                Utils.Utils.ResaveActiveMeasurementTraceData(_controller);
         }
         #endregion
 
