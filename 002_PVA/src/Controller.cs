@@ -192,6 +192,16 @@ namespace PVA
                 PvaPcProjectZip.Save();
         }
 
+        /// <summary>
+        /// Writes the open project's edited settings (sensors, design, module) to its file; they
+        /// become the model's as when it was opened.
+        /// </summary>
+        public void SaveEditedProject()
+        {
+            SaveProject();
+            SetProject(PvaPcProjectZip, false);
+        }
+
         public void CloseProject()
         {
             PvaPcProjectZip = null;
@@ -201,9 +211,10 @@ namespace PVA
         }
 
         /// <summary>
-        /// The project's sensor inputs, module and site become the model's.
+        /// The project's sensor inputs, module and site become the model's; "NewProjectCreatedOrLoaded"
+        /// tells a project opened or created.
         /// </summary>
-        private void SetProject(PvaPcProjectZip project)
+        private void SetProject(PvaPcProjectZip project, bool opened = true)
         {
             PvaPcProjectSetting setting = project.PvaPcProjectSetting;
             PvaPcProjectZip = project;
@@ -218,7 +229,8 @@ namespace PVA
             ResetPerformanceModel(false);
             OnPropertyChanged("PvaPcProjectZip");
             OnPropertyChanged("SystemSettings");
-            OnPropertyChanged("NewProjectCreatedOrLoaded");
+            if (opened)
+                OnPropertyChanged("NewProjectCreatedOrLoaded");
         }
         #endregion
 

@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using KivaCore.TraceData;
+using Lanlevio.SchemaUtils;
+using PVA.Project;
 using PVA.Project.ViewModels;
 using PVA.PvDesign;
+using PVA.PvDesignTree;
 
 namespace PVA
 {
@@ -14,6 +17,34 @@ namespace PVA
     /// </summary>
     public class PvaMeasuresManager : IMeasureManager, INotifyPropertyChanged
     {
+        /// <summary>
+        /// The node ids of a design's strings, combiners and modules.
+        /// </summary>
+        private class DesignNodeIds : PvDesignTreeForeach
+        {
+            public readonly HashSet<string> NodeIds = new HashSet<string>();
+
+            public DesignNodeIds(PvDesignType design)
+            {
+                Run(design);
+            }
+
+            protected override void PvStringHook(PvStringType pvString)
+            {
+                NodeIds.Add(PvDesignNodeIdGenerator.GetStringNodeId(pvString.AnyAttr));
+            }
+
+            protected override void PvCombinerHook(CombinerType combiner)
+            {
+                NodeIds.Add(PvDesignNodeIdGenerator.GetStringNodeId(combiner.AnyAttr));
+            }
+
+            protected override void PvModuleHook(PvModuleType pvModule)
+            {
+                NodeIds.Add(PvDesignNodeIdGenerator.GetStringNodeId(pvModule.AnyAttr));
+            }
+        }
+
         private readonly PvaPcProjectZip _project;
         private ActiveMeasurement _activeMeasurement;
 
@@ -96,6 +127,15 @@ namespace PVA
         public void DeleteMeasurement(DateTime measDate, string nodeId)
         {
             Delete(Find(nodeId, measDate).ToList());
+        }
+
+        /// <summary>
+        /// Deletes from the project file the measurements of the nodes the design doesn't have.
+        /// </summary>
+        internal void DeleteMeasurementsNotIn(PvDesignType design)
+        {
+            HashSet<string> nodeIds = new DesignNodeIds(design).NodeIds;
+            Delete(MeasurementMap.Where(x => !nodeIds.Contains(x.Key)).SelectMany(x => x.Value.Measurements).ToList());
         }
 
         public bool FindMeasurement(string nodeId, DateTime dateTime)

@@ -12,9 +12,11 @@ using KivaCore.PvEquipmentDatabase;
 using KivaCore.TraceData;
 using Lanlevio.SchemaUtils;
 using PVA.Converters;
+using PVA.Project;
 using PVA.Project.ViewModels;
 using PVA.PvDesignTree;
 using PVA.PvDesignTree.ViewModels;
+using PVA.Utils;
 using PVA.ViewModels;
 using PVA.ViewModels.SchemaViewModels;
 using Xunit;
@@ -246,6 +248,56 @@ namespace PVA.Tests
                     Assert.Equal(written, File.GetLastWriteTimeUtc(file));
                 });
             }
+        }
+
+        [Fact]
+        public void EditedProjectKeepsTheMeasurementsOfTheNodesItStillHas()
+        {
+            var controller = new Controller();
+            PvDesignTreeWizardViewModel tree = CreateProject(controller);
+            string file = controller.PvaPcProjectZip.PvaPcProjectSetting.FileName;
+            string[] ids = tree.TreeRootElement.Children[0].Children.Select(x => ((IMeasureStore)x).NodeId).ToArray();
+            for (int i = 0; i < 2; i++)
+                controller.PvaPcProjectZip.MeasureManager.AddMeasurement(new TraceData { DateTime = new DateTime(2024, 5, 1, 9 + i, 0, 0) }, ids[i], "1-" + (i + 1));
+            controller.OpenProject(file);
+            string opened = XmlSerializeHelper.SerializeToXml(controller.PvaPcProjectZip.PvaPcProjectSetting);
+            var changes = new List<string>();
+            controller.PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
+
+            // Project > Edit Project: the first string (its measurement counted on the page) is
+            // deleted past the warning, a string is added (AutoFillTreeViewModel's OK) and the manual
+            // irradiance changed; cancelled, the project stays as it was
+            bool finish = false;
+            Func<IProjectWizardItemViewModel[], bool> edit = pages =>
+            {
+                ((ProjectSensorsWizardItemViewModel)pages[0]).IrradianceManual = 900;
+                PvDesignTreeWizardViewModel wizard = ((ProjectArrayNavigatorWizardItemViewModel)pages[1]).PvDesignTreeWizardViewModel;
+                HierarchicalItemViewModel inverter = wizard.TreeRootElement.Children[0];
+                Assert.EndsWith("(1)", inverter.Children[0].DisplayName);
+                PvDesignTreeTests.Delete(wizard, inverter.Children[0], "DeleteString");
+                wizard.SelectedItem = inverter;
+                var input = (PvInverterDcInputTreeViewModel)wizard.GetSelectedContainer();
+                PvDesignTreeWizardViewModel.AddPvString(input, 4, wizard.LoadModuleViewModel.DefaultModuleDefinition.Id, input.AggregatedViewModel);
+                return finish;
+            };
+            Assert.False(ProjectSuperWizardManager.EditProject(controller, edit));
+            Assert.Equal(opened, XmlSerializeHelper.SerializeToXml(controller.PvaPcProjectZip.PvaPcProjectSetting));
+            Assert.Empty(changes);
+            finish = true;
+            Assert.True(ProjectSuperWizardManager.EditProject(controller, edit));
+            Assert.Equal(new[] { "Stc", "PerformanceModel", "PvaPcProjectZip", "SystemSettings" }, changes);
+            Assert.Same(controller.PvaPcProjectZip.PvaPcProjectSetting.Sensors, controller.SystemSettings.Sensors);
+
+            // Reopened: the second string and the new one; the first string's measurement is gone
+            controller.OpenProject(file);
+            PvaPcProjectSetting setting = controller.PvaPcProjectZip.PvaPcProjectSetting;
+            tree = new PvDesignTreeWizardViewModel(new PvDesignViewModel(setting.PvDesignTree, setting.KivaModuleDefinition), true, null);
+            HierarchicalItemViewModel[] strings = tree.TreeRootElement.Children[0].Children.ToArray();
+            Assert.Equal(2, strings.Length);
+            Assert.Equal(ids[1], ((IMeasureStore)strings[0]).NodeId);
+            Assert.Equal(4, strings[1].Children.Count);
+            Assert.Equal(new[] { ids[1] }, controller.PvaPcProjectZip.MeasureManager.MeasurementMap.Keys);
+            Assert.Equal(900, setting.Sensors.Irradiance);
         }
 
         [Fact]

@@ -46,7 +46,7 @@ namespace PVA.Tests
         /// DeleteCommand on the item, past its warning (a MessageBox, shown only when measurements
         /// hang on the item): the step DeleteItem takes for the item's kind, then the names.
         /// </summary>
-        private static void Delete(PvDesignTreeWizardViewModel wizard, HierarchicalItemViewModel item, string step)
+        internal static void Delete(PvDesignTreeWizardViewModel wizard, HierarchicalItemViewModel item, string step)
         {
             wizard.SelectedItem = item;
             Assert.True(wizard.DeleteCommand.CanExecute(null));

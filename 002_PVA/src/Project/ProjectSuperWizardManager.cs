@@ -6,6 +6,7 @@ using KivaCore.PvEquipmentDatabase;
 using ManagedLocale;
 using PVA.Project.ViewModels;
 using PVA.Project.Views;
+using PVA.Utils;
 using MessageBox = PVA.Windows.MessageBox;
 
 namespace PVA.Project
@@ -33,6 +34,52 @@ namespace PVA.Project
 
             siteInfo.SaveDefaults();
             return CreateProject(setting, siteInfo, arrayNavigator);
+        }
+
+        /// <summary>
+        /// The open project's wizard: its sensors and array navigator pages. True when the user
+        /// finished it and the project was changed and saved.
+        /// </summary>
+        public static bool ShowEditProjectDialog(Window owner)
+        {
+            try
+            {
+                return EditProject(App.Current.Controller, pages =>
+                    {
+                        var window = new ProjectWizardWindow(new ProjectWizardViewModel(pages));
+                        window.Owner = owner;
+                        window.Title = Locale.LoadString("PVA:Resources:IDS_EditProject");
+                        return window.ShowDialog() == true;
+                    });
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, Locale.LoadString("PVA:Resources:IDS_Error"), MessageBox.ButtonStyle.Ok, MessageBox.MessageBoxIcon.Error);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Shows the open project's sensors and array navigator pages (with its measure manager)
+        /// over a copy of its setting, so that an unfinished wizard leaves the project as it was.
+        /// Finished (show returns true), the sensors, design, module and model go into the project,
+        /// the measurements of the nodes the design no longer has are deleted from its file, and
+        /// the project is saved.
+        /// </summary>
+        internal static bool EditProject(Controller controller, Func<IProjectWizardItemViewModel[], bool> show)
+        {
+            PvaPcProjectSetting setting = controller.PvaPcProjectZip.PvaPcProjectSetting;
+            var edited = XmlSerializeHelper.DeserializeFromXml<PvaPcProjectSetting>(XmlSerializeHelper.SerializeToXml(setting), null);
+            edited.KivaModuleDefinition = setting.KivaModuleDefinition;
+            var arrayNavigator = ProjectArrayNavigatorWizardItemViewModel.CreateFrom(edited, controller.PvaPcProjectZip.MeasureManager);
+            if (!show(new IProjectWizardItemViewModel[] { ProjectSensorsWizardItemViewModel.CreateFrom(edited), arrayNavigator }))
+                return false;
+
+            setting.Sensors = edited.Sensors;
+            FillDesign(setting, arrayNavigator);
+            controller.PvaPcProjectZip.MeasureManager.DeleteMeasurementsNotIn(setting.PvDesignTree);
+            controller.SaveEditedProject();
+            return true;
         }
 
         /// <summary>
@@ -69,6 +116,15 @@ namespace PVA.Project
             setting.Tilt = siteInfo.Tilt;
             setting.Azimuth = siteInfo.Azimuth;
             setting.Elevation = siteInfo.Elevation;
+            FillDesign(setting, arrayNavigator);
+        }
+
+        /// <summary>
+        /// The array page's design and module go into the setting, with the model the module has
+        /// data for.
+        /// </summary>
+        private static void FillDesign(PvaPcProjectSetting setting, ProjectArrayNavigatorWizardItemViewModel arrayNavigator)
+        {
             PvDesignTreeWizardViewModel pvDesignTree = arrayNavigator.PvDesignTreeWizardViewModel;
             setting.PvDesignTree = pvDesignTree.GetPvDesignType();
             setting.KivaModuleDefinition = pvDesignTree.PvDesignViewModel.ModuleDefinition.KivaModuleDefinition;

@@ -10,7 +10,7 @@ using PVA.Utils;
 namespace PVA.Windows
 {
     /// <summary>
-    /// The main window's menu: new, open, save and close project; the ports of the dongles, the
+    /// The main window's menu: new, open, edit, save and close project; the ports of the dongles, the
     /// sensors' default calibration, the Megger download, the sensor monitor, the debug window
     /// (in service mode) and the about box.
     /// </summary>
@@ -45,7 +45,7 @@ namespace PVA.Windows
 
         private void ProjectSubmenuOpened(object sender, RoutedEventArgs e)
         {
-            ui_saveProjectItem.IsEnabled = ui_closeProjectItem.IsEnabled = App.Current.Controller.PvaPcProjectZip != null;
+            ui_editProjectItem.IsEnabled = ui_saveProjectItem.IsEnabled = ui_closeProjectItem.IsEnabled = App.Current.Controller.PvaPcProjectZip != null;
         }
 
         private void NewProjectClick(object sender, RoutedEventArgs e)
@@ -63,6 +63,11 @@ namespace PVA.Windows
             {
                 LoadProject(fileName);
             }
+        }
+
+        private void EditProjectClick(object sender, RoutedEventArgs e)
+        {
+            ProjectSuperWizardManager.ShowEditProjectDialog(Owner);
         }
 
         private void SaveProjectClick(object sender, RoutedEventArgs e)
