@@ -1,5 +1,5 @@
 // Stand-in for Syncfusion.Windows.Shared.DoubleTextBox (Syncfusion.Shared.WPF, a paid library):
-// a text box for a number, with the members the program uses: Value, MinValue and MaxValue.
+// a text box for a number, with the members the program uses: Value, MinValue, MaxValue and UseNullOption.
 using System;
 using System.Globalization;
 using System.Windows;
@@ -9,8 +9,9 @@ using System.Windows.Data;
 namespace Syncfusion.Windows.Shared
 {
     /// <summary>
-    /// Text box holding a double, or null while it is empty. Typed text that parses in the current
-    /// culture sets Value, kept within MinValue..MaxValue; leaving the box shows Value again.
+    /// Text box holding a double, or null while it is empty if UseNullOption is set (0 otherwise, as
+    /// in the real editor). Typed text that parses in the current culture sets Value, kept within
+    /// MinValue..MaxValue; leaving the box shows Value again.
     /// </summary>
     public class DoubleTextBox : TextBox
     {
@@ -26,6 +27,10 @@ namespace Syncfusion.Windows.Shared
         public static readonly DependencyProperty MaxValueProperty =
             DependencyProperty.Register("MaxValue", typeof(double), typeof(DoubleTextBox),
                 new PropertyMetadata(double.MaxValue, OnLimitChanged));
+
+        public static readonly DependencyProperty UseNullOptionProperty =
+            DependencyProperty.Register("UseNullOption", typeof(bool), typeof(DoubleTextBox),
+                new PropertyMetadata(false, OnLimitChanged));
 
         private bool _typing;
 
@@ -47,17 +52,24 @@ namespace Syncfusion.Windows.Shared
             set { SetValue(MaxValueProperty, value); }
         }
 
+        public bool UseNullOption
+        {
+            get { return (bool)GetValue(UseNullOptionProperty); }
+            set { SetValue(UseNullOptionProperty, value); }
+        }
+
         private static object CoerceValue(DependencyObject d, object value)
         {
             var box = (DoubleTextBox)d;
             var v = (double?)value;
+            if (v == null && !box.UseNullOption) v = 0;
             if (v < box.MinValue) return box.MinValue;
             if (v > box.MaxValue) return box.MaxValue;
             return v;
         }
 
         /// <summary>
-        /// New limits pull the value into range and hand the result back to its binding.
+        /// New limits (or null option) pull the value into range and hand the result back to its binding.
         /// </summary>
         private static void OnLimitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

@@ -1,5 +1,7 @@
 // Stand-in for Syncfusion.Windows.Shared.IntegerTextBox (Syncfusion.Shared.WPF, a paid library):
-// the DoubleTextBox stand-in (Value, MinValue, MaxValue) that takes digits alone.
+// the DoubleTextBox stand-in (Value, MinValue, MaxValue, UseNullOption) that takes digits alone.
+// The real IntegerTextBox is no DoubleTextBox (both derive from EditorBase): no style or code may rely
+// on this stand-in's base type.
 using System.Linq;
 using System.Windows.Input;
 

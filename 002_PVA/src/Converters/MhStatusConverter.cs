@@ -61,9 +61,10 @@ namespace PVA.Converters
         }
 
         /// <summary>
-        /// The binding must supply exactly five values in this order: dongle present, dongle
-        /// version, status flags, current measurement, no-progress flag. A wrong type or count
-        /// throws here.
+        /// The first five values must come in this order: dongle present, dongle version, status
+        /// flags, current measurement, no-progress flag. The status button passes a sixth, the unit's
+        /// conversion factors, which is not read: it only makes the converter run again when the
+        /// factors arrive. A wrong type, or fewer than five values, throws here.
         /// </summary>
         private string GetStatusString(object[] values)
         {
