@@ -52,7 +52,7 @@ namespace PVA.Controls
         private void UpdatePowerBars()
         {
             // The brushes only exist after Loaded, so changes made before then are skipped. Loaded
-            // resets the control to zero bars.
+            // applies the level then.
             if (!IsLoaded)
                 return;
 
@@ -103,9 +103,8 @@ namespace PVA.Controls
                     _powerBrushes[i] = new ImageBrush(img);
                 }
             }
-            // A level bound before loading is not applied here, so the bars stay empty until the
-            // next change.
-            this.Background = _powerBrushes[0];
+            // A level bound before loading, or kept while unloaded, is shown now.
+            UpdatePowerBars();
         }
     }
 }
