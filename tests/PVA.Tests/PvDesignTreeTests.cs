@@ -90,6 +90,11 @@ namespace PVA.Tests
             wizard.IsShowDcInputEnabled = true;
             Assert.Equal(new[] { "DC Input A", "DC Input B" }, Names(inverter1.Children));
             Assert.Same(string2, inverter1.Children[0].Children[1]);
+
+            // Inverters moved in the design are moved in the tree
+            HierarchicalItemViewModel inverter2 = wizard.TreeRootElement.Children[1];
+            design.PvInverters.Move(1, 0);
+            Assert.Equal(new[] { inverter2, inverter1 }, wizard.TreeRootElement.Children);
         }
 
         [Fact]

@@ -106,6 +106,9 @@ namespace PVA.Utils
 
                     break;
 
+                case NotifyCollectionChangedAction.Move:
+                    Move(e.OldStartingIndex, e.NewStartingIndex);
+                    break;
             }
         }
     }
