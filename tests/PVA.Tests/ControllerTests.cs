@@ -313,10 +313,11 @@ namespace PVA.Tests
         }
 
         [Fact]
-        public void ZeroIrradianceAndTemperatureAreShownAsNumbers()
+        public void IrradianceAndTemperatureBelowOneKeepTheirSignificantDigits()
         {
             Assert.Equal("0.000", PerformanceModelHelpers.IrradianceToString(0, false, true));
             Assert.Equal("0.00", PerformanceModelHelpers.TemperatureToString(273.15, false, true));
+            Assert.Equal("0.5678", PerformanceModelHelpers.IrradianceToString(0.5678, false, true));
         }
     }
 }

@@ -352,10 +352,14 @@ namespace PVA.Utils
             // rounded = 1230. A zero is scaled as a value of order one (3 digits give "0.00").
             double scale = Math.Pow(10, Math.Floor(d == 0 ? 0 : Math.Log10(Math.Abs(d))) + 1 - digits);
             double rounded = scale * Math.Truncate(Math.Round(d / scale));
+            // Below one the leading zeros are not significant, so the decimals run on to the last
+            // significant digit; e.g. 0.01234 with 3 digits becomes "0.0123".
+            if (rounded != 0 && Math.Abs(rounded) < 1)
+                return rounded.ToString(string.Format("F{0}", digits - 1 - (int)Math.Floor(Math.Log10(Math.Abs(rounded)))), System.Globalization.CultureInfo.InvariantCulture);
 
             var isNegative = rounded < 0;
             // Formatting with the digit count as the number of decimals always leaves enough
-            // characters to cut down to; e.g. 0.01234 with 3 digits becomes "0.012".
+            // characters to cut down to; e.g. 12.345 with 3 digits becomes "12.3".
             var format = string.Format("F{0}", digits);
             var candidate = rounded.ToString(format, System.Globalization.CultureInfo.InvariantCulture);
             int radixPosition = candidate.IndexOf('.');
