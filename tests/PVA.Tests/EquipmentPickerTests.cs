@@ -51,6 +51,7 @@ namespace PVA.Tests
             {
                 Call(editor, "SaveCustomModuleToFile", path);
                 var picker = new LoadModuleViewModel { ManufacturerMode = ManufacturerModeType.Custom };
+                Assert.Null(picker.GetCurrentModuleDefinition());
                 Call(picker, "LoadModule", path);
 
                 PvModuleDefinitionViewModel current = picker.GetCurrentModuleDefinition();

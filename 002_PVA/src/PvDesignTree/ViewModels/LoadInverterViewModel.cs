@@ -213,7 +213,8 @@ namespace PVA.PvDesignTree.ViewModels
         }
 
         /// <summary>
-        /// Lets the user choose a custom inverter file in the custom equipment folder.
+        /// Lets the user choose a custom inverter file in the custom equipment folder. A file that
+        /// can't be read is reported and changes nothing.
         /// </summary>
         private void SelectInverter(object obj)
         {
@@ -223,7 +224,15 @@ namespace PVA.PvDesignTree.ViewModels
 
             if (FilePaths.GetOpenFilename(dialogTitle, filterText, out fileName, string.Empty, FilePaths.GetCustomEquipmentDirectory()))
             {
-                LoadInverter(fileName);
+                try
+                {
+                    LoadInverter(fileName);
+                }
+                catch (System.Exception ex)
+                {
+                    MessageBox.Show(Locale.FormatString("PVA:Resources:IDS_ErrorReadingFileMessage", fileName, ex.Message),
+                                    Locale.LoadString("PVA:Resources:IDS_Error"), MessageBox.ButtonStyle.Ok, MessageBox.MessageBoxIcon.Error);
+                }
             }
         }
 

@@ -164,6 +164,8 @@ namespace PVA.PvDesignTree.ViewModels
                 return SelectedManufacturer.SelectedModel.ModuleDefinition;
             }
 
+            if (SelectedCustomDefinition == null)
+                return null;
             return new PvModuleDefinitionViewModel(
                     new Lanlevio.SchemaUtils.PvModuleDefinitionType
                     {
@@ -244,7 +246,8 @@ namespace PVA.PvDesignTree.ViewModels
 
         /// <summary>
         /// Handle the case where the Select Custom Module button is pressed. Allows
-        /// the selection of a custom module from the file system.
+        /// the selection of a custom module from the file system. A file that can't be read is
+        /// reported and changes nothing.
         /// </summary>
         /// <param name="obj"></param>
         private void SelectModule(object obj)
@@ -257,7 +260,15 @@ namespace PVA.PvDesignTree.ViewModels
 
             if (FilePaths.GetOpenFilename(dialogTitle, filterText, out fileName, string.Empty, directoryPath))
             {
-                LoadModule(fileName);
+                try
+                {
+                    LoadModule(fileName);
+                }
+                catch (System.Exception ex)
+                {
+                    MessageBox.Show(Locale.FormatString("PVA:Resources:IDS_ErrorReadingFileMessage", fileName, ex.Message),
+                                    Locale.LoadString("PVA:Resources:IDS_Error"), MessageBox.ButtonStyle.Ok, MessageBox.MessageBoxIcon.Error);
+                }
             }
         }
 
