@@ -311,12 +311,12 @@ namespace PVA.Windows
                 App.Current.Controller.ActiveInverter = parentInverter.ToPvInverterDefinitionType();
                 var modelCounter = new PvDesignModelCounter().Run(
                     App.Current.Controller.PvaPcProjectZip.MeasureManager.ActiveMeasurement.Nodes);
-                // The early returns in this method leave SuspendAllModelCalculations true and skip
-                // UpdateCurrentMeasurement; only the full path and the unassigned path clear the
-                // flag.
+                // The early returns in this method skip UpdateCurrentMeasurement, which has no model
+                // to feed after a reset; each clears SuspendAllModelCalculations first.
                 if (!modelCounter.IsValidForPerformanceModel())
                 {
                     App.Current.Controller.ResetPerformanceModel(true);
+                    PerformanceModel.SuspendAllModelCalculations = false;
                     return;
                 }
                 
@@ -332,6 +332,7 @@ namespace PVA.Windows
                 if (!allWireGaugesSame || !allWireLengthsSame)
                 {
                     App.Current.Controller.ResetPerformanceModel(true);
+                    PerformanceModel.SuspendAllModelCalculations = false;
                     return;
 
                 }
@@ -343,6 +344,7 @@ namespace PVA.Windows
                     PvDesignTreeWizardViewModel.UndefinedModuleManufacturer)
                 {
                     App.Current.Controller.ResetPerformanceModel(false);
+                    PerformanceModel.SuspendAllModelCalculations = false;
                     return;
                 }
                 // The string length comes from the first string; modelCounter reports whether the
