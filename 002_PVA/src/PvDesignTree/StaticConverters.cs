@@ -552,8 +552,8 @@ namespace PVA.Project.Converters
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // extract  values
-            string path = values[0] as string;
+            // extract  values; a path that is not set yet shows as empty
+            string path = values[0] as string ?? string.Empty;
             // Expects values[1] to be the TextBox being bound; any other value makes textElem null
             // and throws on the next line.
             TextBox textElem = values[1] as TextBox;
@@ -561,8 +561,8 @@ namespace PVA.Project.Converters
             //the padding can change because the keyboard appears in tablet mode. 
             double maxSize = textElem.ActualWidth - 20;
             // Converting again after Loaded picks up the real ActualWidth, which is often 0 before
-            // layout. Every Convert call adds another handler, so the target may be re-updated
-            // more than once.
+            // layout. The handler is taken off first, so each box has it once.
+            textElem.Loaded -= textBox_Loaded;
             textElem.Loaded += textBox_Loaded;
             // Clamped to zero so that a narrow or unlaid-out box never gives a negative limit.
             if (maxSize < 0)
@@ -637,12 +637,12 @@ namespace PVA.Project.Converters
             string smallEnough = Reverse(measString);
             string smallString = "";
             int index = 0;
-            // Each step adds one more trailing character while the candidate plus "..." still
-            // fits. Every step re-measures the text, so the cost grows with the length of the
-            // path.
+            // Each step adds one more trailing character while the candidate with it plus "..."
+            // still fits. Every step re-measures the text, so the cost grows with the length of
+            // the path.
             while (index < smallEnough.Length)
             {
-                if (GetExpectedWidth(textElem, smallString + "...") >= maxSize)
+                if (GetExpectedWidth(textElem, smallString + smallEnough[index] + "...") >= maxSize)
                 {
                     break;
                 }
