@@ -18,6 +18,12 @@ namespace PVA.Windows
         private readonly string _mMessage;
 
         /// <summary>
+        /// Frees a GDI object, such as the bitmap handle that Bitmap.GetHbitmap creates.
+        /// </summary>
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        internal static extern bool DeleteObject(IntPtr hObject);
+
+        /// <summary>
         /// Loads one of a number of standard system icons.
         /// These icons are user customizable as part of the system theme.
         /// </summary>
@@ -181,9 +187,14 @@ namespace PVA.Windows
             if (icon != null)
             {
                 // Scaled to 40 by 40 to match the Image size in the XAML.
-                Bitmap bmp = new Bitmap(icon.ToBitmap(), 40, 40);
+                Bitmap iconBmp = icon.ToBitmap();
+                Bitmap bmp = new Bitmap(iconBmp, 40, 40);
                 IntPtr hBitmap = bmp.GetHbitmap();
                 ImageSource wpfBmp = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                // The image source holds its own copy, so the handle and the bitmaps are freed now.
+                DeleteObject(hBitmap);
+                bmp.Dispose();
+                iconBmp.Dispose();
 
                 // Assign the Bitmap to the Image control
                 msgBox.mIcon.Source = wpfBmp;
@@ -239,9 +250,14 @@ namespace PVA.Windows
             // Convert icon to ImageSource
             if (icon != null)
             {
-                Bitmap bmp = new Bitmap(icon.ToBitmap(), 40, 40);
+                Bitmap iconBmp = icon.ToBitmap();
+                Bitmap bmp = new Bitmap(iconBmp, 40, 40);
                 IntPtr hBitmap = bmp.GetHbitmap();
                 ImageSource wpfBmp = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                // The image source holds its own copy, so the handle and the bitmaps are freed now.
+                DeleteObject(hBitmap);
+                bmp.Dispose();
+                iconBmp.Dispose();
 
                 // Assign the Bitmap to the Image control
                 msgBox.mIcon.Source = wpfBmp;
@@ -279,9 +295,14 @@ namespace PVA.Windows
             // Convert icon to ImageSource
             if (icon != null)
             {
-                Bitmap bmp = new Bitmap(icon.ToBitmap(), 40, 40);
+                Bitmap iconBmp = icon.ToBitmap();
+                Bitmap bmp = new Bitmap(iconBmp, 40, 40);
                 IntPtr hBitmap = bmp.GetHbitmap();
                 ImageSource wpfBmp = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                // The image source holds its own copy, so the handle and the bitmaps are freed now.
+                DeleteObject(hBitmap);
+                bmp.Dispose();
+                iconBmp.Dispose();
 
                 // Assign the Bitmap to the Image control
                 msgBox.mIcon.Source = wpfBmp;
@@ -340,9 +361,14 @@ namespace PVA.Windows
             // Convert icon to ImageSource
             if (icon != null)
             {
-                Bitmap bmp = new Bitmap(icon.ToBitmap(), 40, 40);
+                Bitmap iconBmp = icon.ToBitmap();
+                Bitmap bmp = new Bitmap(iconBmp, 40, 40);
                 IntPtr hBitmap = bmp.GetHbitmap();
                 ImageSource wpfBmp = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                // The image source holds its own copy, so the handle and the bitmaps are freed now.
+                DeleteObject(hBitmap);
+                bmp.Dispose();
+                iconBmp.Dispose();
 
                 // Assign the Bitmap to the Image control
                 msgBox.mIcon.Source = wpfBmp;

@@ -138,13 +138,18 @@ namespace PVA.Windows
 	  if ( iconToUse != null )
 	  {
 		// too small an icon rescales horribly, so rescale it nicely ourselves
-		var bitmap = new System.Drawing.Bitmap( iconToUse.ToBitmap(), 40, 40 );
+		var iconBitmap = iconToUse.ToBitmap();
+		var bitmap = new System.Drawing.Bitmap( iconBitmap, 40, 40 );
 		// The bitmap is drawn at 40x40 in System.Drawing first, so WPF shows it at that size
 		// rather than stretching the small icon itself.
 		IntPtr hbitmap = bitmap.GetHbitmap();
 
 		ImageSource wpfBitmap = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
 		  hbitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions() );
+		// The image source holds its own copy, so the handle and the bitmaps are freed now.
+		MessageBox.DeleteObject( hbitmap );
+		bitmap.Dispose();
+		iconBitmap.Dispose();
 
 		messageDialog.mIcon.Source = wpfBitmap;
 		messageDialog.mIcon.Visibility = Visibility.Visible;
@@ -190,11 +195,16 @@ namespace PVA.Windows
 	  if ( iconToUse != null )
 	  {
 		// too small an icon rescales horribly, so rescale it nicely ourselves
-		var bitmap = new System.Drawing.Bitmap( iconToUse.ToBitmap(), 40, 40 );
+		var iconBitmap = iconToUse.ToBitmap();
+		var bitmap = new System.Drawing.Bitmap( iconBitmap, 40, 40 );
 		IntPtr hbitmap = bitmap.GetHbitmap();
 
 		ImageSource wpfBitmap = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
 		  hbitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions() );
+		// The image source holds its own copy, so the handle and the bitmaps are freed now.
+		MessageBox.DeleteObject( hbitmap );
+		bitmap.Dispose();
+		iconBitmap.Dispose();
 
 		messageDialog.mIcon.Source = wpfBitmap;
 		messageDialog.mIcon.Visibility = Visibility.Visible;
@@ -249,11 +259,16 @@ namespace PVA.Windows
 	  if ( iconToUse != null )
 	  {
 		// too small an icon rescales horribly, so rescale it nicely ourselves
-		var bitmap = new System.Drawing.Bitmap( iconToUse.ToBitmap(), 40, 40 );
+		var iconBitmap = iconToUse.ToBitmap();
+		var bitmap = new System.Drawing.Bitmap( iconBitmap, 40, 40 );
 		IntPtr hbitmap = bitmap.GetHbitmap();
 
 		ImageSource wpfBitmap = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
 		  hbitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions() );
+		// The image source holds its own copy, so the handle and the bitmaps are freed now.
+		MessageBox.DeleteObject( hbitmap );
+		bitmap.Dispose();
+		iconBitmap.Dispose();
 
 		messageDialog.mIcon.Source = wpfBitmap;
 		messageDialog.mIcon.Visibility = Visibility.Visible;
