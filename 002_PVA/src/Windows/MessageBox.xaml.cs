@@ -439,9 +439,9 @@ namespace PVA.Windows
         /// </summary>
         private void SetCancelButtonText (ButtonStyle btnStyle)
         {
-            // Every style gets the same key; whether the Cancel button is visible is decided by
-            // CancelBtnVisibilityConverter.
-            CancelText = "PVA:Resources:IDS_No";
+            // OkCancel gets Cancel and every other style No; whether the Cancel button is visible
+            // is decided by CancelBtnVisibilityConverter.
+            CancelText = btnStyle == ButtonStyle.OkCancel ? "PVA:Resources:IDS_Cancel" : "PVA:Resources:IDS_No";
         }
 
         /// <summary>
