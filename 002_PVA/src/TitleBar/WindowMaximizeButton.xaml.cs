@@ -13,6 +13,7 @@ namespace PVA.TitleBar
             // icons from the named entries.
             Stream stream = Application.GetResourceStream(new Uri("pack://application:,,,/PVA;component/TitleBar/ButtonIcons.xaml")).Stream;
             ResourceDictionary resourceDictionary = (ResourceDictionary)XamlReader.Load(stream);
+            stream.Dispose();
             Content = resourceDictionary["WindowButtonMaximizeIcon"];
             ContentDisabled = resourceDictionary["WindowButtonMaximizeIconDisabled"];
         }

@@ -15,6 +15,7 @@ namespace PVA.TitleBar
           .GetResourceStream(new Uri("pack://application:,,,/PVA;component/TitleBar/ButtonIcons.xaml"))
           .Stream;
       var useTheseIcons = (ResourceDictionary)XamlReader.Load(stream);
+      stream.Dispose();
 
       // A missing key leaves the content null.
       this.Content = useTheseIcons["WindowButtonRestoreIcon"];
