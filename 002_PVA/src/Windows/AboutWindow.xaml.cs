@@ -95,8 +95,8 @@ namespace PVA.Windows
       int SecondsSince1970 = BitConverter.ToInt32( b, i + LinkerTimestampOffset );
       DateTime dt = new DateTime( 1970, 1, 1, 0, 0, 0 );
       dt = dt.AddSeconds( SecondsSince1970 );
-      // Only whole hours of the local offset are added, so a +5:30 zone shifts by 5 hours.
-      dt = dt.AddHours( TimeZone.CurrentTimeZone.GetUtcOffset( dt ).Hours );
+      // The whole local offset is added, minutes included, so a +5:30 zone shifts by 5:30.
+      dt = dt.Add( TimeZone.CurrentTimeZone.GetUtcOffset( dt ) );
       return dt;
     }
 
