@@ -143,6 +143,10 @@ namespace PVA
             }
             finally
             {
+                // A zip download that failed or was cancelled leaves its random temp folder, which
+                // is removed here; after an unzip it is gone already.
+                if (mProcessZipFile && Directory.Exists(Path.GetDirectoryName(mFileToUnzip)))
+                    Directory.Delete(Path.GetDirectoryName(mFileToUnzip), true);
                 if (CloseProgressDialog != null)
                     CloseProgressDialog(this, new EventArgs());
                 ProgressPercentage = 0;
@@ -242,25 +246,24 @@ namespace PVA
                 {
                     try
                     {
-                        // A failed copy is ignored and still counted, so the return value counts
-                        // files attempted, not files copied.
                         File.Copy(fileInfo.FullName, destinationDataPath + Path.DirectorySeparatorChar + fileInfo.Name, true);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        // A failed copy fails the download, so it is not reported Ok while the
+                        // old file stays in place.
+                        throw new IOException(Locale.FormatString("PVA:Resources:IDS_CannotOverwriteFileItMayBeOpen", Environment.NewLine, fileInfo.Name), ex);
                     }
                     numberOfCopiedFiles++;
                 }
             }
             finally
             {
-                // The extraction folder is removed even when reading the archive throws.
+                // The extraction folder, and the temp folder that held the downloaded zip, are
+                // removed even when reading the archive or copying its files throws.
                 Directory.Delete(dInfo.FullName, true);
+                Directory.Delete(Path.GetDirectoryName(sourceFileName), true);
             }
-
-           // Removes the temp folder that held the downloaded zip. This runs only if extraction
-           // succeeded.
-           Directory.Delete(Path.GetDirectoryName(sourceFileName), true);
 
            return numberOfCopiedFiles;
         }
